@@ -888,7 +888,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public string UpdateOrderBase2(DT_OrderModelSave Model)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             int UserId = Convert.ToInt32(Session["UserId"]);
             DataNew.UpdateOrderBaseInfo23(Model);
             TradeManage.Pages.SaveLog(UserId, "订单日志", "修改订单基本信息", Model.OrderId.Value);
@@ -898,7 +898,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public string UpdateOrderAddr2(DT_OrderModel Model)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             DT_Country country = DataNew.GetCountryCode(Model.CountryCode);
             string result = "";
             if (country == null || country.Code == null || country.Code == "")
@@ -932,7 +932,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public List<HW_GoodsSKUModel> GetGoodsModelFromGoodsCode(int TJ, string SKU)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             int CompanyId = Convert.ToInt32(Session["CompanyId"]);
             string GoodsCode = SKU.Trim();
             string TypeCode = "";
@@ -953,11 +953,11 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public string UpdateOrderGoodsSKUForTM2(int OrderId, int Id, decimal? GoodsPrice, int GoodsNum, int DetailId, string GoodsSKU, string GoodsName, string GoodsCode, int GoodsId, string OldTypeCode)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             TradeData.DD_OrderData dser = new TradeData.DD_OrderData();
             if (!TradeData.BaseService.SyncLock3())
                 return "当前有其他人正在操作库存匹配，为保证库存数据准确您暂时无法操作";
-            if (dser.IsOrderState(OrderId) > 0)
+            if (DataNew.IsOrderState(OrderId) > 0)
                 return "该订单已经匹配库存不能改分配";
             string notice = "";
             string OldTypeDesc = "";
@@ -1021,14 +1021,14 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public string AddOrderGoodsSKUForTM2(List<DT_OrderGoods> list)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             string notice = "";
             if (list == null || list.Count == 0)
                 return "";
             TradeData.DD_OrderData dser = new TradeData.DD_OrderData();
             if (!TradeData.BaseService.SyncLock3())
                 return "当前有其他人正在操作库存匹配，为保证库存数据准确您暂时无法操作";
-            if (dser.IsOrderState(list[0].OrderId.Value) > 0)
+            if (DataNew.IsOrderState(list[0].OrderId.Value) > 0)
                 return "该订单已经匹配库存，不能增加分配";
             int UserId = Convert.ToInt32(Session["UserId"]);
             int CompanyId = Convert.ToInt32(Session["CompanyId"]);
@@ -1036,10 +1036,9 @@ namespace ERPOMS
             string errorstr = "";
             foreach (DT_OrderGoods md in list)
             {
-                TradeData.HuoWuData hser = new TradeData.HuoWuData();
                 if (md.OldTypeCode != null && md.OldTypeCode != "")
                 {
-                    string typedesc = hser.GetGoodsDetailTypeDesc(md.GoodsId.Value, md.OldTypeCode);
+                    string typedesc = DataNew.GetGoodsDetailTypeDesc(md.GoodsId.Value, md.OldTypeCode);
                     if (typedesc == "")
                     {
                         errorstr += md.OldTypeCode + "找不到该型号；";
@@ -1061,7 +1060,7 @@ namespace ERPOMS
                 return errorstr;
             foreach (DT_OrderGoods md in list)
             {
-                dser.UpdateOrderGoodsSKUForTM(0, CompanyId, Name, md.OrderId.Value, md.GoodsPrice, md.GoodsNum.Value, md.DetailId.Value, md.GoodsSKU, md.GoodsName, md.OldTypeCode, md.OldTypeDesc);
+                dser.UpdateOrderGoodsSKUForTM2(0, CompanyId, Name, md.OrderId.Value, md.GoodsPrice, md.GoodsNum.Value, md.DetailId.Value, md.GoodsSKU, md.GoodsName, md.GoodsCode, md.OldTypeCode, md.OldTypeDesc);
                 TradeManage.Pages.SaveLog(UserId, "订单日志", md.GoodsSKU + "修改分配", md.OrderId.Value);
             }
             return notice;
@@ -1070,11 +1069,11 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public string UpdateOrderNoBuyForTM(int OrderId)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             if (!TradeData.BaseService.SyncLock3())
                 return "当前有其他人正在操作库存匹配，为保证库存数据准确您暂时无法操作";
             TradeData.DD_OrderData dser = new TradeData.DD_OrderData();
-            int orderstate = dser.IsOrderState(OrderId);
+            int orderstate = DataNew.IsOrderState(OrderId);
             if (orderstate == 2)
             {
                 return "订单状态已匹配不允许取消分配";
@@ -1121,11 +1120,11 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public int DeleteOrderGoodsSKUForTM(int OrderId, int Id, string GoodsSKU, string GoodsName)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             TradeData.DD_OrderData dser = new TradeData.DD_OrderData();
             if (!TradeData.BaseService.SyncLock3())
                 return 3;
-            int orderstate = dser.IsOrderState(OrderId);
+            int orderstate = DataNew.IsOrderState(OrderId);
             if (orderstate > 0)
                 return orderstate;
             List<DT_OrderGoods> changelist = DataNew.GetOrderChangeGoods(OrderId, Id);
@@ -1204,9 +1203,8 @@ namespace ERPOMS
         {
             PagesNew.Login(Session);
             int CompanyId = Convert.ToInt32(Session["CompanyId"]);
-            TradeData.JC_ExpressService eser = new TradeData.JC_ExpressService();
             TradeModel.JC_PostAddress addrmd = new TradeData.BaseService().GetAddressModel2(PostId);
-            TradeModel.JC_ExpressPost smd = eser.GetExpressModel(CompanyId, PostId);
+            TradeModel.JC_ExpressPost smd = DataNew.GetExpressModel(CompanyId, PostId);
             decimal weight = 0;
             if (glist != null)
             {
@@ -1281,9 +1279,8 @@ namespace ERPOMS
         {
             PagesNew.Login(Session);
             int CompanyId = Convert.ToInt32(Session["CompanyId"]);
-            TradeData.JC_ExpressService eser = new TradeData.JC_ExpressService();
             TradeModel.JC_PostAddress addrmd = new TradeData.BaseService().GetAddressModel2(PostId);
-            TradeModel.JC_ExpressPost smd = eser.GetExpressModel(CompanyId, PostId);
+            TradeModel.JC_ExpressPost smd = DataNew.GetExpressModel(CompanyId, PostId);
             decimal weight = 0;
             int totalnum = 0;
             if (glist != null)
@@ -1375,7 +1372,6 @@ namespace ERPOMS
             if (CompanyId == 0)
                 CompanyId = Convert.ToInt32(Session["CompanyId"]);
             TradeModel.JC_PostAddress addrmd = new TradeModel.JC_PostAddress();
-            TradeData.JC_ExpressService serv = new TradeData.JC_ExpressService();
             TradeData.BaseService catserv = new TradeData.BaseService();
             addrmd = catserv.GetAddressModel2(PostId);
 
@@ -1824,7 +1820,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public string SaveTrackCode(int OrderId, int TrackType, string OrderCode, int IsSpare, int PostId, string JoinOrderCode, string trackcode, string sku, string cfzl, string cfc, string cfk, string cfg)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             TradeData.DD_OrderData dser = new TradeData.DD_OrderData();
             if (PostId != 104)
             {
@@ -1978,7 +1974,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public TradeManageNew.APIReturnModel UpdateTrackingCodeSKU(int id, string sku)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             TradeManageNew.APIReturnModel result = new TradeManageNew.APIReturnModel();
             try
             {
@@ -2023,7 +2019,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public void DeleteTrackCode(int Id, int OrderId)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             TradeData.DD_OrderData dser = new TradeData.DD_OrderData();
             dser.DeleteTrackCode(Id, OrderId);
         }
@@ -2031,7 +2027,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public void CancelBackOrderForTM(List<DT_Order> list)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             TradeData.DD_OrderData dser = new TradeData.DD_OrderData();
             int UserId = Convert.ToInt32(Session["UserId"]);
             if (list == null || list.Count == 0)
@@ -2073,7 +2069,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public void UpdateHWC(List<DT_Order> list, int IsFBa)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             if (list != null)
             {
                 TradeData.DD_OrderData dser = new TradeData.DD_OrderData();
@@ -2087,7 +2083,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public TradeManageNew.APIReturnModel DeleteOrderForTM2(string OrderIds)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             TradeManageNew.APIReturnModel result = new TradeManageNew.APIReturnModel();
             try
             {
@@ -2111,7 +2107,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public void SaveLY_Content(List<TradeModel.LY_Content> list)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             TradeData.BaseService bser = new TradeData.BaseService();
             int UserId = Convert.ToInt32(Session["UserId"]);
             if (list == null)
@@ -2148,7 +2144,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public string ImportApiAll()
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             int UserId = Convert.ToInt32(Session["UserId"]);
             string Name = Convert.ToString(Session["Name"]);
             TradeData.BaseService.SyncLockAll(UserId, Name, DateTime.Today.AddDays(-3), DateTime.Today);
@@ -2180,9 +2176,8 @@ namespace ERPOMS
             List<DT_OrderModel> orderlist = DataNew.GetFedexOrderList2(orderids.TrimEnd(','));
             if (orderlist == null || goodslist == null)
                 return "重新计算成功0单";
-            TradeData.JC_ExpressService eser = new TradeData.JC_ExpressService();
             TradeModel.JC_PostAddress addrmd = new TradeData.BaseService().GetAddressModel2(PostId);
-            TradeModel.JC_ExpressPost smd = eser.GetExpressModel(1, PostId);
+            TradeModel.JC_ExpressPost smd = DataNew.GetExpressModel(1, PostId);
             TradeManageNew.FedexRateNew rate = new TradeManageNew.FedexRateNew();
             TradeManageNew.FedexRateNew.Key = smd.UserCode;
             TradeManageNew.FedexRateNew.Password = smd.CheckCode;

@@ -1,4 +1,3 @@
-using DataAnnotationsExtensions;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -697,5 +696,70 @@ namespace ERPOMS
         /// This is null until assigned, so check for null before iterating.
         /// </summary>
         public List<DT_OrderGoodsMate> GoodsStore { get; set; }
+    }
+}
+namespace ERPOMS
+{
+    /// <summary>
+    /// 用户
+    /// </summary>
+    public class JC_UserInfo
+    {
+        public int? UserId { get; set; }
+        public string UserName { get; set; }
+        public string Name { get; set; }
+        public string UserType { get; set; }
+        public int? CompanyId { get; set; }
+        public string CompanyName { get; set; }
+        public int? DeptId { get; set; }
+        public string Duty { get; set; }
+        public string UserCard { get; set; }
+        public string Mobile3 { get; set; }
+        public string GroupName { get; set; }
+    }
+    /// <summary>
+    /// 登录用户
+    /// </summary>
+    public class UserModel
+    {
+        public int CompanyID { get; set; }
+        public string CompanyName { get; set; }
+        public int DeptId { get; set; }
+        public string Duty { get; set; }
+        public string Name { get; set; }
+        public string PassWord { get; set; }
+        public int UserID { get; set; }
+        public string UserName { get; set; }
+        public string UserType { get; set; }
+    }
+    /// <summary>
+    /// 菜单(JC_MenuList_OMS)
+    /// </summary>
+    public class JC_MenuList
+    {
+        public string ModuleNo { get; set; }
+        public string ParentModuleNo { get; set; }
+        public string ModuleName { get; set; }
+        public string ModuleUrl { get; set; }
+        public string Target { get; set; }
+        public int? SortNo { get; set; }
+        public int? IsUse { get; set; }
+        public int? PopedomType { get; set; }
+        public string css { get; set; }
+    }
+    /// <summary>
+    /// 菜单树节点
+    /// </summary>
+    public class JC_Menu
+    {
+        public string menu_no { get; set; }
+        public string parent_menu_no { get; set; }
+        public string menu_name { get; set; }
+        public string menu_url { get; set; }
+        public string target { get; set; }
+        public int? sort_no { get; set; }
+        public int layer { get; set; }
+        public int has_child { get; set; }
+        public int use_state { get; set; }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
 
-using NetDataAccess;
 using TradeModel;
 using TradeManageNew;
 namespace ERPOMS

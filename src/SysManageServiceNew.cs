@@ -374,7 +374,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public List<JC_Money> GetMoneyList()
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             Int32 CompanyId = Convert.ToInt32(Session["CompanyId"]);
             return DataNew.GetMoneyList(CompanyId);
         }
@@ -390,7 +390,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public List<JC_ExpressDetail> GetExpressPostList(int LogisticsId)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             Int32 CompanyId = Convert.ToInt32(Session["CompanyId"]);
             List<JC_ExpressDetail> list = DataNew.GetExpressPostList(CompanyId,LogisticsId);
             return list;
@@ -408,7 +408,7 @@ namespace ERPOMS
         [WebMethod(EnableSession = true)]
         public DT_OrderBackMoneyApply GetOrderBackMoneyModel2(int OrderId)
         {
-            TradeManage.Pages.Login(Session);
+            PagesNew.Login(Session);
             TradeData.DD_OrderData bll = new TradeData.DD_OrderData();
             DT_OrderBackMoneyApply model = DataNew.GetOrderBackMoneyModel2(OrderId);
             if (model != null && model.ImageIds != null && model.ImageIds != "")
