@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="SysManageServiceNew.cs" Class="ERPOMS.SysManageServiceNew" %>
