@@ -1016,16 +1016,16 @@ update  DT_OrderInfoNew set  state=3,updatedate=getdate(),MateState=0,PrintState
         {
 
             // The change log is written first, recording each mapped line going from GoodsNum to
-            // 0. The planned quantity is then released by the same amount. Neither step changes
+            // 0. The planned quantity is then released by the same amount, summed per SKU (an
+            // update from a join changes each HW_GoodsDetail row only once). Neither step changes
             // DT_OrderGoods, so both read the same quantities.
             string strSql = @"
 INSERT INTO [DT_OrderGoodsChange]([InName],[NowDetailId],[OldDetailId],[InDate],[OrderId],[OldNum],[NowNum],[CompanyId])
 select @InName,0,DetailId,getdate(),@OrderId,GoodsNum,0,@CompanyId from  DT_OrderGoods where   OrderId=@OrderId and DetailId>0
 
 
-update b set b.GoodsPlanNum=b.GoodsPlanNum-a.GoodsNum from [DT_OrderGoods] a
+update b set b.GoodsPlanNum=b.GoodsPlanNum-a.GoodsNum from (select DetailId,GoodsNum=sum(GoodsNum) from DT_OrderGoods where OrderId=@OrderId group by DetailId) a
 inner join HW_GoodsDetail b on a.DetailId=b.DetailId
-where a.OrderId=@OrderId
 
 
 ";
@@ -1172,8 +1172,8 @@ b.TotalWeight,b.TotalSoild,b.MoneyType,b.CustomID,b.SKU,b.RevName,b.RevCountry,b
             // order's Fee6, Fee7 and Fee8. Solid is the unit value times the line quantity.
             string strSql = @"
 select a.Id,a.OrderId,d.PlatId,a.DetailId,a.GoodsNum,GoodsPrice=isnull(c.FeeRate,0),a.MoneyCode,a.LockNum,a.ChaseId,a.GoodsSKU,a.PostInfo,SKUState=case when a.DetailId>0 then '已经分配' else '未分配' end,GoodsName=case when c.GoodsName is null then a.GoodsName else c.GoodsName end,productImgUrl=case when productImgUrl is not null and productImgUrl<>'' then productImgUrl else '../images/no.jpg' end,TypeDesc=a.GoodsDesc,GoodsDesc=case when a.detailid<=0 then '' when  a.detailid>0 and c.GoodsCode is not null and c.GoodsCode<>'' then c.GoodsCode+' '+b.TypeCode+'['+b.TypeDesc+']' else c.GoodsOldCode+' '+b.TypeCode+'['+b.TypeDesc+']'  end,a.OldNum,c.GoodsCode,GoodsId=isnull(c.GoodsId,0),OldTypeDesc=case when  a.OldTypeDesc is not null and a.OldTypeDesc<>'' then '改为'+a.OldTypeDesc+'发' else '' end,a.OldTypeCode,Weight=case when  c.Weight2 is not null and c.Weight2>0 then c.Weight2 when  c.Weight is not null and c.Weight>0  then  c.Weight*0.035274 else null end,c.Width2,Length2=c.Long2,c.Height2,InPrice=isnull(c.InPrice,0),c.Solid, Weight2=case when a.Fee6>0 and (a.Fee6<a.Fee7 or a.Fee7 is null) and (a.Fee6<a.Fee8 or a.Fee8  is  null) then a.Fee6 
- when a.Fee7>0 and (a.Fee7<a.Fee6  or a.Fee6 is null) and (a.Fee7<a.Fee8  or a.Fee8 is null) then a.Fee7 when a.Fee8>0 and (a.Fee8<a.Fee6   or a.Fee6 is null) and (a.Fee8<a.Fee7  or a.Fee8 is null) then a.Fee8  end,Price=case when d.Fee6>0 and (d.Fee6<d.Fee7 or d.Fee7 is null) and (d.Fee6<d.Fee8 or d.Fee8  is  null) then d.Fee6 
- when d.Fee7>0 and (d.Fee7<d.Fee6  or d.Fee6 is null) and (d.Fee7<d.Fee8  or d.Fee8 is null) then d.Fee7 when d.Fee8>0 and (d.Fee8<d.Fee6   or d.Fee6 is null) and (d.Fee8<d.Fee7  or d.Fee8 is null) then d.Fee8 end,Solid=isnull(c.Solid,0)*isnull(a.GoodsNum,0) from DT_OrderGoods a
+ when a.Fee7>0 and (a.Fee7<a.Fee6  or a.Fee6 is null) and (a.Fee7<a.Fee8  or a.Fee8 is null) then a.Fee7 when a.Fee8>0 and (a.Fee8<a.Fee6   or a.Fee6 is null) and (a.Fee8<a.Fee7  or a.Fee7 is null) then a.Fee8  end,Price=case when d.Fee6>0 and (d.Fee6<d.Fee7 or d.Fee7 is null) and (d.Fee6<d.Fee8 or d.Fee8  is  null) then d.Fee6 
+ when d.Fee7>0 and (d.Fee7<d.Fee6  or d.Fee6 is null) and (d.Fee7<d.Fee8  or d.Fee8 is null) then d.Fee7 when d.Fee8>0 and (d.Fee8<d.Fee6   or d.Fee6 is null) and (d.Fee8<d.Fee7  or d.Fee7 is null) then d.Fee8 end,Solid=isnull(c.Solid,0)*isnull(a.GoodsNum,0) from DT_OrderGoods a
 inner join DT_OrderInfo d on a.OrderId=d.OrderId
 left join HW_GoodsDetail b on a.DetailId=b.DetailId
 left join HW_GoodsInfo c on b.GoodsId=c.GoodsId
@@ -1375,19 +1375,18 @@ end
         /// <param name="Model"></param>
         public static void UpdateOrderBaseInfo23(DT_OrderModelSave Model)
         {
-            // When JoinOrderCode is set, every order in the merged group gets the same states and
-            // error text. StoreId is only written in the single-order branch. A null JoinOrderCode
-            // falls to the single-order branch.
+            // When JoinOrderCode is set, every order in the merged group gets the same states,
+            // error text and StoreId. A null JoinOrderCode falls to the single-order branch.
             string strSql = @"
 if @JoinOrderCode<>''
 begin
 Update DT_OrderInfo set PostState=@PostState,IsFba=@IsFba,MoneyState=@MoneyState,IsSyncToWMS=@IsSyncToWMS   where JoinOrderCode=@JoinOrderCode
-Update a set a.[ErrorInfo]=@ErrorInfo from DT_OrderXXInfo a
+Update a set a.[ErrorInfo]=@ErrorInfo,a.StoreId=@StoreId from DT_OrderXXInfo a
 inner join DT_OrderInfo b on a.OrderId=b.OrderId
 where b.JoinOrderCode=@JoinOrderCode
 
 Update DT_OrderInfoNew set PostState=@PostState,IsFba=@IsFba,MoneyState=@MoneyState   where JoinOrderCode=@JoinOrderCode
-Update a set a.[ErrorInfo]=@ErrorInfo from DT_OrderXXInfoNew a
+Update a set a.[ErrorInfo]=@ErrorInfo,a.StoreId=@StoreId from DT_OrderXXInfoNew a
 inner join DT_OrderInfoNew b on a.OrderId=b.OrderId
 where b.JoinOrderCode=@JoinOrderCode
 end
@@ -2167,7 +2166,7 @@ if @BackAdvise<>'' and @BackAdvise3<>@BackAdvise
 begin
 set @IsRead=0
 end
-if @BackAdvise2<>'' and @BackAdvise3<>@BackAdvise2
+if @BackAdvise2<>'' and @BackAdvise4<>@BackAdvise2
 begin
 set @IsRead=2
 end
@@ -2341,9 +2340,8 @@ if(select count(1) from DT_OrderInfo where  OrderId in (" + OrderIds + ") and Ma
 
 "delete from DT_OrderXXInfo where OrderId in (" + OrderIds + ") \r\ndelete from DT_OrderXXInfoNew where OrderId in (" + OrderIds + ")\r\n" +
 
-"update b set b.GoodsPlanNum=ISNULL(b.GoodsPlanNum,0)-isnull(a.GoodsNum,0) from [DT_OrderGoods] a\r\n" +
+"update b set b.GoodsPlanNum=ISNULL(b.GoodsPlanNum,0)-isnull(a.GoodsNum,0) from (select DetailId,GoodsNum=sum(GoodsNum) from DT_OrderGoods where OrderId in (" + OrderIds + ") group by DetailId) a\r\n" +
 "inner join HW_GoodsDetail b on a.DetailId=b.DetailId\r\n" +
-"where a.OrderId in (" + OrderIds + ")\r\n" +
 
 "delete from API_OrderInfo where OrderCode in (select distinct PlatOrderCode from  DT_OrderInfo where OrderId in (" + OrderIds + "))\r\n" +
 

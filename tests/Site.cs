@@ -78,12 +78,15 @@ namespace ERPOMS.Tests
             return table.Rows.Count > 0 ? table.Rows[0][0] : null;
         }
 
-        private static int next = Environment.TickCount & 0xFFFFF;
+        private static int next = 1000000;
 
-        /// <summary>A number no other test of this run uses, for the rows a test puts in.</summary>
+        /// <summary>
+        /// A number no other test of this run uses, for the rows a test puts in. Steps of 1000 leave
+        /// room for the identities the database numbers on from an id a test put in.
+        /// </summary>
         public static int NewId()
         {
-            return 1000000 + System.Threading.Interlocked.Increment(ref next);
+            return System.Threading.Interlocked.Add(ref next, 1000);
         }
     }
 }

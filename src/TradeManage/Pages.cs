@@ -12,7 +12,15 @@ namespace TradeManage
     {
         public static void SaveLog(int UserId, string LogType, string Content, int OrderId)
         {
-            throw new NotImplementedException();
+            string strSql = @"INSERT INTO [DT_OrderLog]([UserId],[LogType],[Content],[OrderId],[InDate])values(@UserId,@LogType,@Content,@OrderId,getdate())";
+
+            Database database = DatabaseFactory.CreateDatabase();
+            DbCommand dc = database.GetSqlStringCommand(strSql);
+            database.AddInParameter(dc, "@UserId", DbType.Int32, UserId);
+            database.AddInParameter(dc, "@LogType", DbType.String, LogType);
+            database.AddInParameter(dc, "@Content", DbType.String, Content);
+            database.AddInParameter(dc, "@OrderId", DbType.Int32, OrderId);
+            database.ExecuteNonQuery(dc);
         }
     }
 }
