@@ -85,7 +85,7 @@ namespace TradeManageNew
         public int? AutoPlan { get; set; }
         public int? NoGoods { get; set; }
         public int? State { get; set; }
-        public int? Cert { get; set; }
+        public string Cert { get; set; }
         public int? UpOff { get; set; }
         public int? NoticeDays { get; set; }
         public int? GoodsInNum3 { get; set; }
@@ -106,7 +106,7 @@ namespace TradeManageNew
         public string HGCompanyCode { get; set; }
         public string UpdateName { get; set; }
         public string GoodsRemark { get; set; }
-        public string AvgTime { get; set; }
+        public decimal? AvgTime { get; set; }
         public string NoGoodsState { get; set; }
         public string YCXS { get; set; }
         public decimal? InPrice { get; set; }
