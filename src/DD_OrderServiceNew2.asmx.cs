@@ -671,6 +671,23 @@ namespace ERPOMS
             return model;
         }
 
+        /// <summary>
+        /// 商品库存列表 (HuoWu/HW_GoodsInfoForTM2.aspx)
+        /// </summary>
+        /// <returns></returns>
+        [WebMethod(EnableSession = true)]
+        public JsonModel<List<TradeManageNew.HW_Goods_New>> GetListHW_GoodsInfoNewForTM(string SKU, int IsDH, int IsBH, int PageIndex, int PageSize, string Sort)
+        {
+            PagesNew.Login(Session);
+            int userid = Convert.ToInt32(Session["UserId"]);
+            int CompanyId = Convert.ToInt32(Session["CompanyId"]);
+            JsonModel<List<TradeManageNew.HW_Goods_New>> model = new JsonModel<List<TradeManageNew.HW_Goods_New>>();
+            int RowCount = 0;
+            model.DataSource = DataNew.GetListHW_GoodsInfoNewForTM(userid, CompanyId, (SKU ?? "").Trim(), IsDH, IsBH, new RefParameterCollection(), PageIndex, PageSize, Sort, out RowCount);
+            model.RowCount = RowCount;
+            return model;
+        }
+
         #endregion
         #region É¾³ý¶©µ¥²»È¡Ïûtm
 

@@ -9,7 +9,7 @@ namespace ERPOMS.DingDan
     /// <summary>
     /// 订单管理-订单管理
     /// </summary>
-    public partial class DD_OrderListForNew
+    public partial class DD_OrderListForNew : System.Web.UI.Page
     {
     }
 }
