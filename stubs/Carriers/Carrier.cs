@@ -62,6 +62,23 @@ namespace NetLibrary.Express
         }
 
         // the error text of one missing required field, "" when it is there
+        /// <summary>
+        /// The carrier's error for a shipment whose receiver lacks postal code, state or phone
+        /// (named with the carrier's own prefix), or whose goods weigh nothing; "" when it can ship.
+        /// </summary>
+        internal static string ShipmentError(Rever rev, IEnumerable<FedexGoods> goods, string to, string state)
+        {
+            rev = rev ?? new Rever();
+            decimal weight = 0;
+            foreach (FedexGoods g in goods ?? new FedexGoods[0])
+            {
+                weight += g.Weight;
+            }
+            string errmsg = (Required(rev.PostalCode, to + " postal code") + Required(rev.StateOrProvinceCode, to + state)
+                + Required(rev.PhoneNumber, to + " phone number")).Trim();
+            return errmsg == "" && weight <= 0 ? "Package weight must be greater than zero." : errmsg;
+        }
+
         internal static string Required(string value, string what)
         {
             return string.IsNullOrWhiteSpace(value) ? what + " is required. " : "";

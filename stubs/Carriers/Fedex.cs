@@ -21,24 +21,12 @@ namespace TradeManageNew
         /// </summary>
         public FedexOrder2 GetFedex(FedexOrder order, ref string errmsg)
         {
-            Rever rev = order.Rever ?? new Rever();
-            decimal weight = 0;
-            if (order.GoodsList != null)
-            {
-                foreach (FedexGoods g in order.GoodsList)
-                {
-                    weight += g.Weight;
-                }
-            }
             if (!Carrier.HasAll(Key, Password, AccountNumber, MeterNumber))
                 errmsg = "Authentication Failed";
             else if (!Carrier.IsService(PostName, false))
                 errmsg = "Service type is not valid: " + PostName;
             else
-                errmsg = (Carrier.Required(rev.PostalCode, "Recipient postal code") + Carrier.Required(rev.StateOrProvinceCode, "Recipient state or province code")
-                    + Carrier.Required(rev.PhoneNumber, "Recipient phone number")).Trim();
-            if (errmsg == "" && weight <= 0)
-                errmsg = "Package weight must be greater than zero.";
+                errmsg = Carrier.ShipmentError(order.Rever, order.GoodsList, "Recipient", " state or province code");
             if (errmsg != "")
                 return null;
             return new FedexOrder2 { CustomerTransactionId = order.CustomerTransactionId, PostCode = "96" + Carrier.NextNumber() };

@@ -25,16 +25,8 @@ namespace NetLibrary.Express
         public string CountryCode { get; set; }
     }
 
-    public class Rever
+    public class Rever : Shiper
     {
-        public string CompanyName { get; set; }
-        public string PersonName { get; set; }
-        public string PhoneNumber { get; set; }
-        public string StreetLines { get; set; }
-        public string City { get; set; }
-        public string StateOrProvinceCode { get; set; }
-        public string PostalCode { get; set; }
-        public string CountryCode { get; set; }
     }
 
     public class FedexGoods
@@ -73,17 +65,8 @@ namespace TradeManageNew
         public List<UpsGoods> GoodsList { get; set; }
     }
 
-    public class UpsGoods
+    public class UpsGoods : NetLibrary.Express.FedexGoods
     {
-        public string SKU { get; set; }
-        public string Description { get; set; }
-        public decimal Amount { get; set; }
-        public string NumberOfPieces { get; set; }
-        public int Quantity { get; set; }
-        public decimal Weight { get; set; }     // lb
-        public string Lenght { get; set; }      // in
-        public string Width { get; set; }
-        public string Height { get; set; }
     }
 
     /// <summary>

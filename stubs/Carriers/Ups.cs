@@ -48,24 +48,12 @@ namespace TradeManageNew
         /// </summary>
         public string GetTrackCodeNew(UPSOrder order, ref string errmsg)
         {
-            Rever rev = order.Rever ?? new Rever();
-            decimal weight = 0;
-            if (order.GoodsList != null)
-            {
-                foreach (UpsGoods g in order.GoodsList)
-                {
-                    weight += g.Weight;
-                }
-            }
             if (!Carrier.HasAll(AccessLicenseNumber, Username, Password, ShipperNumber))
                 errmsg = "Invalid Authentication Information.";
             else if (!Carrier.IsService(order.shipservicecode, true))
                 errmsg = "Invalid service code: " + order.shipservicecode;
             else
-                errmsg = (Carrier.Required(rev.PostalCode, "Ship To postal code") + Carrier.Required(rev.StateOrProvinceCode, "Ship To state province code")
-                    + Carrier.Required(rev.PhoneNumber, "Ship To phone number")).Trim();
-            if (errmsg == "" && weight <= 0)
-                errmsg = "Package weight must be greater than zero.";
+                errmsg = Carrier.ShipmentError(order.Rever, order.GoodsList, "Ship To", " state province code");
             if (errmsg != "")
                 return "";
             return "1Z" + ShipperNumber.ToUpperInvariant() + order.shipservicecode + Carrier.NextNumber();
