@@ -140,9 +140,6 @@ namespace TradeModel
     {
         public int? DetailId { get; set; }
         public int? GoodsId { get; set; }
-        public string SKU1 { get; set; }
-        public string TypeCode { get; set; }
-        public string TypeDesc { get; set; }
     }
     /// <summary>
     /// 快递账号
@@ -192,7 +189,6 @@ namespace TradeModel
     /// </summary>
     public class LY_Content
     {
-        public int? Id { get; set; }
         public int? ShopId { get; set; }
         public int? InUserId { get; set; }
         public string OrderCode { get; set; }
