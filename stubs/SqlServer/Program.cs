@@ -50,10 +50,9 @@ namespace SqlServerStandIn
             }
             if (x is string ^ y is string)
             {
-                x = Number(x);
-                y = Number(y);
+                throw new NotSupportedException("The SQL Server stand-in does not support + of a text and a number.");
             }
-            if (x is string || y is string)
+            if (x is string)
             {
                 return Convert.ToString(x, inv) + Convert.ToString(y, inv);
             }
@@ -62,15 +61,6 @@ namespace SqlServerStandIn
                 return (long)x + (long)y;
             }
             return Convert.ToDouble(x, inv) + Convert.ToDouble(y, inv);
-        }
-
-        // A string beside a number is read as a number, as SQL Server converts it (kept as text when it is not one).
-        static object Number(object v)
-        {
-            long l;
-            double d;
-            return !(v is string) ? v : long.TryParse((string)v, NumberStyles.Integer, CultureInfo.InvariantCulture, out l) ? l
-                : double.TryParse((string)v, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? (object)d : v;
         }
     }
 }

@@ -98,49 +98,34 @@ namespace SqlServerStandIn
 
         protected override DbParameter CreateDbParameter() => new StandInParameter();
 
-        // Runs the batch (or the procedure) with the parameters as variables, then writes the output parameters back.
+        // Runs the batch (or the procedure) with the parameters as variables, then writes the output parameters
+        // (int, of a batch) back.
         Runner Run()
         {
             var run = new Runner(((StandInConnection)Connection).Sqlite);
-            var pars = Parameters.Cast<DbParameter>().Where(p => p.Direction != ParameterDirection.ReturnValue).ToList();
+            var pars = Parameters.Cast<DbParameter>().ToList();
             foreach (var p in pars)
             {
+                if (p.Direction != ParameterDirection.Input && (p.Direction != ParameterDirection.Output || p.DbType != DbType.Int32 || CommandType != CommandType.Text))
+                {
+                    throw new StandInException("The SQL Server stand-in does not support the " + p.Direction + " " + p.DbType + " parameter " + p.ParameterName + " of a " + CommandType + " command.");
+                }
                 run.Vars[Runner.Key(p.ParameterName)] = new Var { Value = p.Direction == ParameterDirection.Output ? null : Runner.Norm(p.Value) };
             }
-            Dictionary<string, object> outs;
             if (CommandType == CommandType.StoredProcedure)
             {
-                outs = run.Call(CommandText.Split('.').Last().Trim('[', ']'), pars.Select(p => Tuple.Create(Runner.Key(p.ParameterName), run.Vars[Runner.Key(p.ParameterName)].Value)).ToList());
+                run.Call(CommandText.Split('.').Last().Trim('[', ']'), pars.Select(p => Tuple.Create(Runner.Key(p.ParameterName), run.Vars[Runner.Key(p.ParameterName)].Value)).ToList());
             }
             else
             {
                 run.Script(CommandText);
-                outs = run.Vars.ToDictionary(v => v.Key, v => v.Value.Value);
             }
-            foreach (var p in pars.Where(p => p.Direction != ParameterDirection.Input))
+            foreach (var p in pars.Where(p => p.Direction == ParameterDirection.Output))
             {
-                p.Value = Out(outs[Runner.Key(p.ParameterName)], p.DbType);
+                object v = run.Vars[Runner.Key(p.ParameterName)].Value;
+                p.Value = v == null ? DBNull.Value : (object)Convert.ToInt32(v, CultureInfo.InvariantCulture);
             }
             return run;
-        }
-
-        static object Out(object v, DbType t)
-        {
-            var inv = CultureInfo.InvariantCulture;
-            if (v == null)
-            {
-                return DBNull.Value;
-            }
-            switch (t)
-            {
-                case DbType.Int32: return Convert.ToInt32(v, inv);
-                case DbType.Int64: return Convert.ToInt64(v, inv);
-                case DbType.Decimal: return Convert.ToDecimal(v, inv);
-                case DbType.Double: return Convert.ToDouble(v, inv);
-                case DbType.String: return Convert.ToString(v, inv);
-                case DbType.DateTime: return DateTime.Parse((string)v, inv);
-                default: return v;
-            }
         }
 
         public override int ExecuteNonQuery() => Run().Affected;

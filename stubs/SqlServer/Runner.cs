@@ -1,4 +1,4 @@
-// Stand-in for SQL Server's batch engine: runs a T-SQL batch statement by statement (variables, IF/WHILE,
+// Stand-in for SQL Server's batch engine: runs a T-SQL batch statement by statement (variables, IF,
 // result sets, temp tables, procedures) on a SQLite connection; the queries go through Translator.
 using System;
 using System.Collections.Concurrent;
@@ -26,7 +26,6 @@ namespace SqlServerStandIn
         public Dictionary<string, Var> Vars = new Dictionary<string, Var>();
         public readonly List<DataTable> Results = new List<DataTable>();
         public int Affected = -1;
-        List<string> temps;
 
         public Runner(SqliteConnection db)
         {
@@ -75,20 +74,15 @@ namespace SqlServerStandIn
             }
         }
 
-        bool Run(IList<TSqlStatement> list)
+        void Run(IList<TSqlStatement> list)
         {
             foreach (var s in list)
             {
-                if (!Exec(s))
-                {
-                    return false;
-                }
+                Exec(s);
             }
-            return true;
         }
 
-        // Runs one statement; false means RETURN was reached.
-        bool Exec(TSqlStatement s)
+        void Exec(TSqlStatement s)
         {
             var t = new Translator(this);
             try
@@ -96,68 +90,54 @@ namespace SqlServerStandIn
                 switch (s)
                 {
                     case BeginEndBlockStatement b:
-                        return Run(b.StatementList.Statements);
+                        Run(b.StatementList.Statements);
+                        return;
                     case IfStatement i:
-                        return Test(i.Predicate) ? Exec(i.ThenStatement) : i.ElseStatement == null || Exec(i.ElseStatement);
-                    case WhileStatement w:
-                        while (Test(w.Predicate))
+                        if (Test(i.Predicate))
                         {
-                            if (!Exec(w.Statement))
-                            {
-                                return false;
-                            }
+                            Exec(i.ThenStatement);
                         }
-                        return true;
-                    case ReturnStatement _:
-                        return false;
-                    case DeclareVariableStatement d:
+                        else if (i.ElseStatement != null)
+                        {
+                            Exec(i.ElseStatement);
+                        }
+                        return;
+                    case DeclareVariableStatement d when d.Declarations.All(v => v.Value == null):
                         foreach (var v in d.Declarations)
                         {
                             Vars[Key(v.VariableName.Value)] = new Var { Kind = Translator.Kind(v.DataType) };
-                            if (v.Value != null)
-                            {
-                                Set(v.VariableName.Value, Scalar(v.Value));
-                            }
                         }
-                        return true;
+                        return;
                     case SetVariableStatement v when v.AssignmentKind == AssignmentKind.Equals:
                         Set(v.Variable.Name, Scalar(v.Expression));
-                        return true;
-                    case PredicateSetStatement _:
-                        return true;
-                    case SelectStatement q:
+                        return;
+                    case SelectStatement q when q.WithCtesAndXmlNamespaces == null && (q.Into == null || q.Into.BaseIdentifier.Value.StartsWith("#")):
                         Select(q);
-                        return true;
+                        return;
                     case InsertStatement x:
                         Count(Sql(t.Insert(x.InsertSpecification), t));
-                        return true;
+                        return;
                     case UpdateStatement x:
                         Count(Sql(t.Update(x.UpdateSpecification), t));
-                        return true;
+                        return;
                     case DeleteStatement x:
                         Count(Sql(t.Delete(x.DeleteSpecification), t));
-                        return true;
+                        return;
                     case ExecuteStatement x:
                         ExecProc(x);
-                        return true;
+                        return;
                     case CreateTableStatement x:
                         Sql(t.CreateTable(x), t);
-                        return true;
+                        return;
                     case CreateViewStatement x:
                         Sql("CREATE VIEW " + Translator.Table(x.SchemaObjectName) + " AS " + t.Query(x.SelectStatement.QueryExpression), t);
-                        return true;
-                    case ProcedureStatementBody x:
+                        return;
+                    case CreateProcedureStatement x:
                         Save(x.ProcedureReference.Name, 'P', s);
-                        return true;
-                    case FunctionStatementBody x:
+                        return;
+                    case CreateFunctionStatement x:
                         Save(x.Name, 'F', s);
-                        return true;
-                    case DropTableStatement x:
-                        foreach (var o in x.Objects)
-                        {
-                            Sql("DROP TABLE " + (x.IsIfExists ? "IF EXISTS " : "") + Translator.Table(o), t);
-                        }
-                        return true;
+                        return;
                 }
                 throw Translator.No(s);
             }
@@ -249,16 +229,16 @@ namespace SqlServerStandIn
                 case 'i': return (long)Math.Truncate(Convert.ToDouble(v, inv));
                 case 'r': return Convert.ToDouble(v, inv);
                 case 's': return Convert.ToString(v, inv);
-                case 'd': return Stamp(DateTime.Parse((string)v, inv).Date);
                 case 't': return Stamp(DateTime.Parse((string)v, inv));
                 default: return v;
             }
         }
 
+        // SELECT ... INTO #temp, SELECT @v = ..., or a result set.
         void Select(SelectStatement q)
         {
             var t = new Translator(this);
-            string sql = t.Select(q);
+            string sql = t.Query(q.QueryExpression);
             var spec = q.QueryExpression as QuerySpecification;
             if (q.Into != null)
             {
@@ -268,8 +248,7 @@ namespace SqlServerStandIn
                 {
                     cols = string.Join(", ", Enumerable.Range(0, r.FieldCount).Select(i => Translator.Q(r.GetName(i)) + " " + r.GetDataTypeName(i) + (r.GetDataTypeName(i).ToLowerInvariant().Contains("char") ? " COLLATE NOCASE" : "")));
                 }
-                Sql("CREATE " + (name.StartsWith("#") ? "TEMP " : "") + "TABLE " + Translator.Q(name) + " (" + cols + ")", null);
-                temps?.Add(name);
+                Sql("CREATE TEMP TABLE " + Translator.Q(name) + " (" + cols + ")", null);
                 Count(Sql("INSERT INTO " + Translator.Q(name) + " " + sql, t));
             }
             else if (spec != null && spec.SelectElements.Any(e => e is SelectSetVariable))
@@ -348,54 +327,38 @@ namespace SqlServerStandIn
             return t;
         }
 
+        // EXEC proc with its arguments by position.
         void ExecProc(ExecuteStatement x)
         {
             var p = x.ExecuteSpecification.ExecutableEntity as ExecutableProcedureReference;
             string name = p?.ProcedureReference.ProcedureReference?.Name.BaseIdentifier.Value ?? throw Translator.No(x);
             var proc = Proc(name);
-            var args = p.Parameters.Select((a, k) => Tuple.Create(Key(a.Variable?.Name ?? proc.Parameters[k].VariableName.Value), Scalar(a.ParameterValue))).ToList();
-            var outs = Call(proc, args);
-            foreach (var a in p.Parameters.Where(a => a.IsOutput))
-            {
-                Set(((VariableReference)a.ParameterValue).Name, outs[args[p.Parameters.IndexOf(a)].Item1]);
-            }
+            Call(proc, p.Parameters.Select((a, k) => a.Variable == null && !a.IsOutput ? Tuple.Create(Key(proc.Parameters[k].VariableName.Value), Scalar(a.ParameterValue)) : throw Translator.No(x)).ToList());
         }
 
         ProcedureStatementBody Proc(string name) => (ProcedureStatementBody)Object(name, 'P') ?? throw new StandInException("Could not find stored procedure '" + name + "'.");
 
-        public Dictionary<string, object> Call(string name, IList<Tuple<string, object>> args) => Call(Proc(name), args);
+        public void Call(string name, IList<Tuple<string, object>> args) => Call(Proc(name), args);
 
-        // Runs a stored procedure with its own variables (args by parameter name); returns its output parameters by name.
-        Dictionary<string, object> Call(ProcedureStatementBody proc, IList<Tuple<string, object>> args)
+        // Runs a stored procedure with its own variables (args by parameter name).
+        void Call(ProcedureStatementBody proc, IList<Tuple<string, object>> args)
         {
             var saved = Vars;
-            var savedTemps = temps;
             Vars = new Dictionary<string, Var>();
-            temps = new List<string>();
             try
             {
                 foreach (var pp in proc.Parameters)
                 {
                     string pn = Key(pp.VariableName.Value);
-                    var a = args.FirstOrDefault(x => x.Item1 == pn);
-                    if (a == null && pp.Value == null)
-                    {
-                        throw new StandInException("Procedure '" + proc.ProcedureReference.Name.BaseIdentifier.Value + "' expects parameter '" + pp.VariableName.Value + "', which was not supplied.");
-                    }
+                    var a = args.FirstOrDefault(x => x.Item1 == pn) ?? throw new StandInException("Procedure '" + proc.ProcedureReference.Name.BaseIdentifier.Value + "' expects parameter '" + pp.VariableName.Value + "', which was not supplied" + (pp.Value != null ? " (the SQL Server stand-in does not support parameter defaults)." : "."));
                     Vars[pn] = new Var { Kind = Translator.Kind(pp.DataType) };
-                    Set(pn, a != null ? a.Item2 : Scalar(pp.Value));
+                    Set(pn, a.Item2);
                 }
                 Run(proc.StatementList.Statements);
-                return proc.Parameters.Where(pp => pp.Modifier == ParameterModifier.Output).ToDictionary(pp => Key(pp.VariableName.Value), pp => Vars[Key(pp.VariableName.Value)].Value);
             }
             finally
             {
-                foreach (string tt in temps)
-                {
-                    Sql("DROP TABLE IF EXISTS " + Translator.Q(tt), null);
-                }
                 Vars = saved;
-                temps = savedTemps;
             }
         }
 

@@ -35,7 +35,7 @@ namespace SqlServerStandIn
 
         string List(IEnumerable<ScalarExpression> l) => string.Join(", ", l.Select(E));
 
-        // SQLite type text for a T-SQL type (declared types drive the reader's .NET types); kind: i integer, r decimal, s text, d date, t datetime.
+        // SQLite type text for a T-SQL type (declared types drive the reader's .NET types); kind: i integer, r decimal, s text, t datetime.
         // Decimals are named *_real for SQLite's REAL affinity, so that 3.00 / 2 gives 1.5 as in SQL Server.
         static string Type(DataTypeReference t, out char kind)
         {
@@ -44,42 +44,18 @@ namespace SqlServerStandIn
             switch (s.SqlDataTypeOption)
             {
                 case SqlDataTypeOption.Int:
-                case SqlDataTypeOption.SmallInt:
-                case SqlDataTypeOption.TinyInt:
                     kind = 'i';
                     return "int";
-                case SqlDataTypeOption.BigInt:
-                    kind = 'i';
-                    return "bigint";
                 case SqlDataTypeOption.Bit:
                     kind = 'i';
                     return "bit";
                 case SqlDataTypeOption.Decimal:
-                case SqlDataTypeOption.Numeric:
                     kind = 'r';
                     return "decimal_real";
-                case SqlDataTypeOption.Money:
-                case SqlDataTypeOption.SmallMoney:
-                    kind = 'r';
-                    return "money_real";
-                case SqlDataTypeOption.Float:
-                case SqlDataTypeOption.Real:
-                    kind = 'r';
-                    return "float";
-                case SqlDataTypeOption.Char:
-                case SqlDataTypeOption.VarChar:
-                case SqlDataTypeOption.NChar:
                 case SqlDataTypeOption.NVarChar:
-                case SqlDataTypeOption.Text:
-                case SqlDataTypeOption.NText:
                     kind = 's';
                     return "nvarchar" + args;
-                case SqlDataTypeOption.Date:
-                    kind = 'd';
-                    return "date";
                 case SqlDataTypeOption.DateTime:
-                case SqlDataTypeOption.DateTime2:
-                case SqlDataTypeOption.SmallDateTime:
                     kind = 't';
                     return "datetime";
             }
@@ -121,18 +97,15 @@ namespace SqlServerStandIn
                     return string.Join(".", ids.Skip(Math.Max(0, ids.Count - 2)).Select(i => Q(i.Value)));
                 case VariableReference v:
                     return Var(v.Name);
-                case GlobalVariableExpression g when g.Name.Equals("@@IDENTITY", StringComparison.OrdinalIgnoreCase):
-                    return "last_insert_rowid()";
                 case StringLiteral s:
                     return Str(isoDate.IsMatch(s.Value) ? Runner.Stamp(DateTime.Parse(s.Value, CultureInfo.InvariantCulture)) : s.Value);
                 case NullLiteral _:
                     return "NULL";
                 case IntegerLiteral _:
                 case NumericLiteral _:
-                case RealLiteral _:
                     return ((Literal)e).Value;
-                case UnaryExpression u when u.UnaryExpressionType != UnaryExpressionType.BitwiseNot:
-                    return (u.UnaryExpressionType == UnaryExpressionType.Negative ? "-" : "+") + "(" + E(u.Expression) + ")";
+                case UnaryExpression u when u.UnaryExpressionType == UnaryExpressionType.Negative:
+                    return "-(" + E(u.Expression) + ")";
                 case BinaryExpression b:
                     string l = E(b.FirstExpression), r = E(b.SecondExpression);
                     switch (b.BinaryExpressionType)
@@ -145,8 +118,6 @@ namespace SqlServerStandIn
                             return "(" + l + " * " + r + ")";
                         case BinaryExpressionType.Divide:
                             return "(" + l + " / " + r + ")";
-                        case BinaryExpressionType.Modulo:
-                            return "(" + l + " % " + r + ")";
                     }
                     break;
                 case ParenthesisExpression p:
@@ -155,46 +126,39 @@ namespace SqlServerStandIn
                     return "(" + Query(q.QueryExpression) + ")";
                 case SearchedCaseExpression c:
                     return "CASE" + string.Concat(c.WhenClauses.Select(w => " WHEN " + B(w.WhenExpression) + " THEN " + E(w.ThenExpression))) + (c.ElseExpression != null ? " ELSE " + E(c.ElseExpression) : "") + " END";
-                case SimpleCaseExpression c:
-                    return "CASE " + E(c.InputExpression) + string.Concat(c.WhenClauses.Select(w => " WHEN " + E(w.WhenExpression) + " THEN " + E(w.ThenExpression))) + (c.ElseExpression != null ? " ELSE " + E(c.ElseExpression) : "") + " END";
-                case CoalesceExpression c:
-                    return "coalesce(" + List(c.Expressions) + ")";
-                case NullIfExpression n:
-                    return "nullif(" + E(n.FirstExpression) + ", " + E(n.SecondExpression) + ")";
                 case CastCall c:
                     return Conv(c.DataType, c.Parameter);
                 case ConvertCall c:
                     return Conv(c.DataType, c.Parameter);
-                case LeftFunctionCall f:
-                    return "substr(" + E(f.Parameters[0]) + ", 1, " + E(f.Parameters[1]) + ")";
-                case RightFunctionCall f:
-                    return "substr(" + E(f.Parameters[0]) + ", -(" + E(f.Parameters[1]) + "))";
                 case FunctionCall f:
                     return Func(f);
             }
             throw No(e);
         }
 
+        // CAST/CONVERT to int, nvarchar(n) or date (a date at 00:00).
         string Conv(DataTypeReference t, ScalarExpression x)
         {
+            if (IsDay(t))
+            {
+                return Day(x);
+            }
             char k;
             Type(t, out k);
-            string v = E(x);
             var p = ((SqlDataTypeReference)t).Parameters;
             switch (k)
             {
                 case 'i':
-                    return "cast(" + v + " as integer)";
-                case 'r':
-                    return p.Count > 1 ? "round(cast(" + v + " as real), " + p[1].Value + ")" : "cast(" + v + " as real)";
+                    return "cast(" + E(x) + " as integer)";
                 case 's':
-                    return p.Count > 0 && !(p[0] is MaxLiteral) ? "substr(cast(" + v + " as text), 1, " + p[0].Value + ")" : "cast(" + v + " as text)";
-                case 'd':
-                    return "strftime('%Y-%m-%d 00:00:00.000', " + DateText(x, v) + ")";
-                default:
-                    return "strftime(" + Stamp + ", " + DateText(x, v) + ")";
+                    return p.Count > 0 && !(p[0] is MaxLiteral) ? "substr(cast(" + E(x) + " as text), 1, " + p[0].Value + ")" : "cast(" + E(x) + " as text)";
             }
+            throw No(t);
         }
+
+        static bool IsDay(DataTypeReference t) => (t as SqlDataTypeReference)?.SqlDataTypeOption == SqlDataTypeOption.Date;
+
+        string Day(ScalarExpression x) => "strftime('%Y-%m-%d 00:00:00.000', " + DateText(x, E(x)) + ")";
 
         // Dates are kept as text 'yyyy-MM-dd HH:mm:ss.fff' (a date at 00:00) so that they compare and sort; a date
         // literal in ISO form, or in the program's own culture (e.g. "1/2/2024 12:00:00 AM") beside a CONVERT, is written so.
@@ -205,7 +169,7 @@ namespace SqlServerStandIn
                 ? Str(Runner.Stamp(d)) : v;
         }
 
-        static bool IsDate(ScalarExpression e) => ((e as ConvertCall)?.DataType ?? (e as CastCall)?.DataType) is SqlDataTypeReference t && "dt".IndexOf(Kind(t)) >= 0;
+        static bool IsDate(ScalarExpression e) => IsDay((e as ConvertCall)?.DataType ?? (e as CastCall)?.DataType);
 
         string Func(FunctionCall f)
         {
@@ -215,7 +179,10 @@ namespace SqlServerStandIn
             {
                 return Udf(f);
             }
-            string over = f.OverClause == null ? "" : " OVER (" + (f.OverClause.Partitions.Count > 0 ? "PARTITION BY " + List(f.OverClause.Partitions) + " " : "") + Order(f.OverClause.OrderByClause, false) + ")";
+            if (f.UniqueRowFilter == UniqueRowFilter.Distinct || (f.OverClause != null) != (n == "row_number") || f.OverClause?.Partitions.Count > 0)
+            {
+                throw No(f);
+            }
             switch (n)
             {
                 case "isnull":
@@ -227,85 +194,18 @@ namespace SqlServerStandIn
                 case "count":
                 case "sum":
                 case "max":
-                case "min":
-                case "avg":
-                    return n + "(" + (f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + List(p) + ")" + over;
-                case "row_number":
-                case "rank":
-                case "dense_rank":
-                    return n + "()" + over;
                 case "abs":
-                case "round":
-                case "upper":
-                case "lower":
-                case "ltrim":
-                case "rtrim":
-                case "replace":
                     return n + "(" + List(p) + ")";
-                case "len":
-                    return "length(rtrim(" + E(p[0]) + "))";
-                case "substring":
-                    return "substr(" + List(p) + ")";
-                case "charindex":
-                    return "instr(" + E(p[1]) + ", " + E(p[0]) + ")";
-                case "year":
-                    return "cast(strftime('%Y', " + E(p[0]) + ") as integer)";
-                case "month":
-                    return "cast(strftime('%m', " + E(p[0]) + ") as integer)";
-                case "day":
-                    return "cast(strftime('%d', " + E(p[0]) + ") as integer)";
-                case "dateadd":
-                    string part = DatePart(p[0]);
-                    return "strftime(" + Stamp + ", " + E(p[2]) + ", (" + (part == "week" ? "7 * " : "") + E(p[1]) + ") || ' " + (part == "week" ? "day" : part) + "s')";
-                case "datediff":
-                    string unit = DatePart(p[0]), a = E(p[1]), z = E(p[2]);
-                    switch (unit)
-                    {
-                        case "day":
-                            return "cast(julianday(date(" + z + ")) - julianday(date(" + a + ")) as integer)";
-                        case "month":
-                            return "((cast(strftime('%Y', " + z + ") as integer) - cast(strftime('%Y', " + a + ") as integer)) * 12 + cast(strftime('%m', " + z + ") as integer) - cast(strftime('%m', " + a + ") as integer))";
-                        case "year":
-                            return "(cast(strftime('%Y', " + z + ") as integer) - cast(strftime('%Y', " + a + ") as integer))";
-                    }
-                    string cut = unit == "hour" ? "'%Y-%m-%d %H:00:00'" : unit == "minute" ? "'%Y-%m-%d %H:%M:00'" : "'%Y-%m-%d %H:%M:%S'";
-                    int per = unit == "hour" ? 24 : unit == "minute" ? 1440 : 86400;
-                    return "cast(round((julianday(strftime(" + cut + ", " + z + ")) - julianday(strftime(" + cut + ", " + a + "))) * " + per + ") as integer)";
+                case "row_number":
+                    return "row_number() OVER (" + Order(f.OverClause.OrderByClause) + ")";
+                case "dateadd" when ((IdentifierLiteral)p[0]).Value.Equals("day", StringComparison.OrdinalIgnoreCase):
+                    return "strftime(" + Stamp + ", " + E(p[2]) + ", (" + E(p[1]) + ") || ' days')";
             }
-            return Udf(f);
+            throw No(f);
         }
 
-        static string DatePart(ScalarExpression e)
-        {
-            string s = ((IdentifierLiteral)e).Value.ToLowerInvariant();
-            switch (s)
-            {
-                case "dd":
-                case "d":
-                    return "day";
-                case "mm":
-                case "m":
-                    return "month";
-                case "yy":
-                case "yyyy":
-                    return "year";
-                case "hh":
-                    return "hour";
-                case "mi":
-                case "n":
-                    return "minute";
-                case "ss":
-                case "s":
-                    return "second";
-                case "wk":
-                case "ww":
-                    return "week";
-            }
-            return s;
-        }
-
-        // A user function (CREATE FUNCTION) is inlined: the body's RETURN expression, or the expression that
-        // "SELECT @r = expr FROM ... ; RETURN @r" assigns, reading the arguments from a one-row derived table.
+        // A user function (CREATE FUNCTION) whose body is one RETURN is inlined: the RETURN expression,
+        // reading the arguments from a one-row derived table.
         string Udf(FunctionCall f)
         {
             var fn = run.Object(f.FunctionName.Value, 'F') as FunctionStatementBody ?? throw No(f);
@@ -314,21 +214,14 @@ namespace SqlServerStandIn
             {
                 body = be.StatementList.Statements.ToList();
             }
-            var ret = body.LastOrDefault() as ReturnStatement ?? throw No(fn);
+            var ret = (body.Count == 1 ? body[0] as ReturnStatement : null) ?? throw No(fn);
             string args = string.Join(", ", f.Parameters.Select((a, k) => E(a) + " AS \"p" + k + "\""));
             string alias = Q("__f" + ++udfs);
             var old = subst;
             subst = fn.Parameters.Select((p, k) => k).ToDictionary(k => Runner.Key(fn.Parameters[k].VariableName.Value), k => alias + ".\"p" + k + "\"");
             try
             {
-                string value = "(" + E(ret.Expression) + ")";
-                var sel = body.OfType<SelectStatement>().LastOrDefault();
-                if (ret.Expression is VariableReference rv && sel?.QueryExpression is QuerySpecification qs)
-                {
-                    var sv = qs.SelectElements.OfType<SelectSetVariable>().First(v => Runner.Key(v.Variable.Name) == Runner.Key(rv.Name));
-                    value = "(SELECT " + E(sv.Expression) + Rest(qs) + ")";
-                }
-                return "(SELECT " + value + (args != "" ? " FROM (SELECT " + args + ") AS " + alias : "") + ")";
+                return "(SELECT (" + E(ret.Expression) + ") FROM (SELECT " + args + ") AS " + alias + ")";
             }
             finally
             {
@@ -344,96 +237,66 @@ namespace SqlServerStandIn
                     return "(" + B(b.FirstExpression) + (b.BinaryExpressionType == BooleanBinaryExpressionType.And ? " AND " : " OR ") + B(b.SecondExpression) + ")";
                 case BooleanParenthesisExpression p:
                     return "(" + B(p.Expression) + ")";
-                case BooleanNotExpression n:
-                    return "NOT (" + B(n.Expression) + ")";
                 case BooleanComparisonExpression c:
                     return Cmp(c);
                 case BooleanIsNullExpression n:
                     return "(" + E(n.Expression) + (n.IsNot ? " IS NOT NULL)" : " IS NULL)");
-                case LikePredicate l:
-                    return "(" + E(l.FirstExpression) + (l.NotDefined ? " NOT" : "") + " LIKE " + E(l.SecondExpression) + (l.EscapeExpression != null ? " ESCAPE " + E(l.EscapeExpression) : "") + ")";
-                case InPredicate i:
-                    return "((" + E(i.Expression) + ") COLLATE NOCASE" + (i.NotDefined ? " NOT" : "") + " IN (" + (i.Subquery != null ? Query(i.Subquery.QueryExpression) : List(i.Values)) + "))";
+                case LikePredicate l when !l.NotDefined && l.EscapeExpression == null:
+                    return "(" + E(l.FirstExpression) + " LIKE " + E(l.SecondExpression) + ")";
+                case InPredicate i when !i.NotDefined:
+                    return "((" + E(i.Expression) + ") COLLATE NOCASE IN (" + (i.Subquery != null ? Query(i.Subquery.QueryExpression) : List(i.Values)) + "))";
                 case ExistsPredicate x:
                     return "EXISTS (" + Query(x.Subquery.QueryExpression) + ")";
-                case BooleanTernaryExpression t:
-                    return "(" + E(t.FirstExpression) + (t.TernaryExpressionType == BooleanTernaryExpressionType.NotBetween ? " NOT" : "") + " BETWEEN " + E(t.SecondExpression) + " AND " + E(t.ThirdExpression) + ")";
             }
             throw No(e);
         }
 
-        // Text compares case-insensitively, as under SQL Server's default collation.
+        // Text compares case-insensitively, as under SQL Server's default collation; beside CONVERT(date, ...)
+        // the other side is also taken as a date.
         string Cmp(BooleanComparisonExpression c)
         {
             string op;
             switch (c.ComparisonType)
             {
                 case BooleanComparisonType.Equals: op = " = "; break;
-                case BooleanComparisonType.NotEqualToBrackets:
-                case BooleanComparisonType.NotEqualToExclamation: op = " <> "; break;
+                case BooleanComparisonType.NotEqualToBrackets: op = " <> "; break;
                 case BooleanComparisonType.GreaterThan: op = " > "; break;
                 case BooleanComparisonType.LessThan: op = " < "; break;
                 case BooleanComparisonType.GreaterThanOrEqualTo: op = " >= "; break;
                 case BooleanComparisonType.LessThanOrEqualTo: op = " <= "; break;
                 default: throw No(c);
             }
-            string l = E(c.FirstExpression), r = E(c.SecondExpression);
-            if (IsDate(c.FirstExpression))
-            {
-                r = Conv(((c.FirstExpression as ConvertCall)?.DataType ?? ((CastCall)c.FirstExpression).DataType), c.SecondExpression);
-            }
-            if (IsDate(c.SecondExpression))
-            {
-                l = Conv(((c.SecondExpression as ConvertCall)?.DataType ?? ((CastCall)c.SecondExpression).DataType), c.FirstExpression);
-            }
-            return "(" + l + op + "(" + r + ") COLLATE NOCASE)";
-        }
-
-        public string Select(SelectStatement s)
-        {
-            var ctes = s.WithCtesAndXmlNamespaces?.CommonTableExpressions;
-            return (ctes == null ? "" : "WITH " + string.Join(", ", ctes.Select(c => Q(c.ExpressionName.Value) + (c.Columns.Count > 0 ? " (" + string.Join(", ", c.Columns.Select(x => Q(x.Value))) + ")" : "") + " AS (" + Query(c.QueryExpression) + ")")) + " ") + Query(s.QueryExpression);
+            string r = IsDate(c.FirstExpression) ? Day(c.SecondExpression) : E(c.SecondExpression);
+            return "(" + E(c.FirstExpression) + op + "(" + r + ") COLLATE NOCASE)";
         }
 
         public string Query(QueryExpression q)
         {
             switch (q)
             {
-                case QuerySpecification s:
-                    return "SELECT " + (s.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + string.Join(", ", s.SelectElements.Select(Elem)) + Rest(s) + Order(s.OrderByClause, false) + Limit(s);
-                case BinaryQueryExpression b:
-                    return Part(b.FirstQueryExpression) + " " + b.BinaryQueryExpressionType.ToString().ToUpperInvariant() + (b.All ? " ALL " : " ") + Part(b.SecondQueryExpression) + Order(b.OrderByClause, true) + Limit(b);
-                case QueryParenthesisExpression p when p.OrderByClause == null && p.OffsetClause == null:
-                    return Query(p.QueryExpression);
+                case QuerySpecification s when s.HavingClause == null && s.OffsetClause == null:
+                    return "SELECT " + (s.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + string.Join(", ", s.SelectElements.Select(Elem)) + Rest(s) + Order(s.OrderByClause) + Limit(s.TopRowFilter);
+                case BinaryQueryExpression b when b.BinaryQueryExpressionType == BinaryQueryExpressionType.Union && !b.All && b.OrderByClause == null && b.OffsetClause == null:
+                    return Query(b.FirstQueryExpression) + " UNION " + Query(b.SecondQueryExpression);
             }
             throw No(q);
         }
-
-        // A member of UNION with its own ORDER BY or TOP goes into a subquery, as SQLite requires.
-        string Part(QueryExpression q) => q.OrderByClause != null || q.OffsetClause != null || (q as QuerySpecification)?.TopRowFilter != null || q is QueryParenthesisExpression ? "SELECT * FROM (" + Query(q) + ")" : Query(q);
 
         string Rest(QuerySpecification s)
         {
             return (s.FromClause != null ? " FROM " + string.Join(", ", s.FromClause.TableReferences.Select(From)) : "")
                 + (s.WhereClause != null ? " WHERE " + B(s.WhereClause.SearchCondition) : "")
-                + (s.GroupByClause != null ? " GROUP BY " + string.Join(", ", s.GroupByClause.GroupingSpecifications.Select(g => E((g as ExpressionGroupingSpecification ?? throw No(g)).Expression))) : "")
-                + (s.HavingClause != null ? " HAVING " + B(s.HavingClause.SearchCondition) : "");
+                + (s.GroupByClause != null ? " GROUP BY " + string.Join(", ", s.GroupByClause.GroupingSpecifications.Select(g => E((g as ExpressionGroupingSpecification ?? throw No(g)).Expression))) : "");
         }
 
-        // In a UNION, SQLite's ORDER BY names result columns, so a.Col is written as Col.
-        string Order(OrderByClause o, bool compound)
+        string Order(OrderByClause o)
         {
-            return o == null ? "" : " ORDER BY " + string.Join(", ", o.OrderByElements.Select(x => (compound && x.Expression is ColumnReferenceExpression c ? Last(c) : E(x.Expression)) + (x.SortOrder == SortOrder.Descending ? " DESC" : "")));
+            return o == null ? "" : " ORDER BY " + string.Join(", ", o.OrderByElements.Select(x => E(x.Expression) + (x.SortOrder == SortOrder.Descending ? " DESC" : "")));
         }
 
-        string Limit(QueryExpression q)
+        string Limit(TopRowFilter top)
         {
-            var top = (q as QuerySpecification)?.TopRowFilter;
-            if (top != null && (top.Percent || top.WithTies))
-            {
-                throw No(top);
-            }
-            return top != null ? " LIMIT " + E(top.Expression) : q.OffsetClause != null ? " LIMIT " + E(q.OffsetClause.FetchExpression) + " OFFSET " + E(q.OffsetClause.OffsetExpression) : "";
+            return top == null ? "" : top.Percent || top.WithTies ? throw No(top) : " LIMIT " + E(top.Expression);
         }
 
         string Elem(SelectElement el)
@@ -457,15 +320,10 @@ namespace SqlServerStandIn
             {
                 case NamedTableReference n:
                     return Table(n.SchemaObject) + (n.Alias != null ? " AS " + Q(n.Alias.Value) : "");
-                case QualifiedJoin j:
-                    string kind = j.QualifiedJoinType == QualifiedJoinType.Inner ? " JOIN " : j.QualifiedJoinType == QualifiedJoinType.LeftOuter ? " LEFT JOIN " : j.QualifiedJoinType == QualifiedJoinType.RightOuter ? " RIGHT JOIN " : " FULL JOIN ";
-                    return From(j.FirstTableReference) + kind + From(j.SecondTableReference) + " ON " + B(j.SearchCondition);
-                case UnqualifiedJoin u when u.UnqualifiedJoinType == UnqualifiedJoinType.CrossJoin:
-                    return From(u.FirstTableReference) + " CROSS JOIN " + From(u.SecondTableReference);
+                case QualifiedJoin j when j.QualifiedJoinType == QualifiedJoinType.Inner || j.QualifiedJoinType == QualifiedJoinType.LeftOuter:
+                    return From(j.FirstTableReference) + (j.QualifiedJoinType == QualifiedJoinType.Inner ? " JOIN " : " LEFT JOIN ") + From(j.SecondTableReference) + " ON " + B(j.SearchCondition);
                 case QueryDerivedTable d:
                     return "(" + Query(d.QueryExpression) + ")" + (d.Alias != null ? " AS " + Q(d.Alias.Value) : "");
-                case JoinParenthesisTableReference p:
-                    return "(" + From(p.Join) + ")";
             }
             throw No(t);
         }
@@ -479,8 +337,6 @@ namespace SqlServerStandIn
                     return (n.Alias?.Value ?? n.SchemaObject.BaseIdentifier.Value).Equals(name, StringComparison.OrdinalIgnoreCase) ? n : null;
                 case JoinTableReference j:
                     return Find(j.FirstTableReference, name) ?? Find(j.SecondTableReference, name);
-                case JoinParenthesisTableReference p:
-                    return Find(p.Join, name);
             }
             return null;
         }
@@ -492,26 +348,25 @@ namespace SqlServerStandIn
             string s = "INSERT INTO " + Q(Target(i.Target)) + (i.Columns.Count > 0 ? " (" + string.Join(", ", i.Columns.Select(Last)) + ")" : "");
             switch (i.InsertSource)
             {
-                case ValuesInsertSource v:
-                    return s + (v.IsDefaultValues ? " DEFAULT VALUES" : " VALUES " + string.Join(", ", v.RowValues.Select(r => "(" + List(r.ColumnValues) + ")")));
+                case ValuesInsertSource v when v.RowValues.Count == 1:
+                    return s + " VALUES (" + List(v.RowValues[0].ColumnValues) + ")";
                 case SelectInsertSource q:
                     return s + " " + Query(q.Select);
             }
             throw No(i);
         }
 
-        // UPDATE ... FROM joins: the new values are computed in a subquery over the whole FROM clause and
+        // UPDATE alias ... FROM joins: the new values are computed in a subquery over the whole FROM clause and
         // matched to the target's rows by rowid.
         public string Update(UpdateSpecification u)
         {
             var sets = u.SetClauses.Select(c => c is AssignmentSetClause a && a.Variable == null && a.AssignmentKind == AssignmentKind.Equals ? a : throw No(c)).ToList();
             string name = Target(u.Target), where = u.WhereClause != null ? " WHERE " + B(u.WhereClause.SearchCondition) : "";
-            var n = u.FromClause?.TableReferences.Select(t => Find(t, name)).FirstOrDefault(x => x != null);
-            if (n == null)
+            if (u.FromClause == null)
             {
-                return "UPDATE " + Q(name) + " SET " + string.Join(", ", sets.Select(a => Last(a.Column) + " = " + E(a.NewValue)))
-                    + (u.FromClause != null ? " FROM " + string.Join(", ", u.FromClause.TableReferences.Select(From)) : "") + where;
+                return "UPDATE " + Q(name) + " SET " + string.Join(", ", sets.Select(a => Last(a.Column) + " = " + E(a.NewValue))) + where;
             }
+            var n = u.FromClause.TableReferences.Select(t => Find(t, name)).FirstOrDefault(x => x != null) ?? throw No(u);
             return "UPDATE " + Table(n.SchemaObject) + " AS \"__t\" SET " + string.Join(", ", sets.Select((a, k) => Last(a.Column) + " = \"__s\".\"v" + k + "\""))
                 + " FROM (SELECT " + Q(name) + ".rowid AS \"__rid\"" + string.Concat(sets.Select((a, k) => ", " + E(a.NewValue) + " AS \"v" + k + "\""))
                 + " FROM " + string.Join(", ", u.FromClause.TableReferences.Select(From)) + where + ") AS \"__s\" WHERE \"__t\".rowid = \"__s\".\"__rid\"";
@@ -519,20 +374,17 @@ namespace SqlServerStandIn
 
         public string Delete(DeleteSpecification d)
         {
-            string name = Target(d.Target), where = d.WhereClause != null ? " WHERE " + B(d.WhereClause.SearchCondition) : "";
-            if (d.FromClause == null)
-            {
-                return "DELETE FROM " + Q(name) + where;
-            }
-            var n = d.FromClause.TableReferences.Select(t => Find(t, name)).FirstOrDefault(x => x != null) ?? throw No(d);
-            return "DELETE FROM " + Table(n.SchemaObject) + " WHERE rowid IN (SELECT " + Q(name) + ".rowid FROM " + string.Join(", ", d.FromClause.TableReferences.Select(From)) + where + ")";
+            return d.FromClause != null ? throw No(d) : "DELETE FROM " + Q(Target(d.Target)) + (d.WhereClause != null ? " WHERE " + B(d.WhereClause.SearchCondition) : "");
         }
 
-        // Text columns get NOCASE (SQL Server's case-insensitive collation); an IDENTITY column becomes SQLite's rowid.
+        // Text columns get NOCASE (SQL Server's case-insensitive collation); an IDENTITY column (the key) becomes SQLite's rowid.
         public string CreateTable(CreateTableStatement c)
         {
             var def = c.Definition;
-            bool ident = def.ColumnDefinitions.Any(d => d.IdentityOptions != null);
+            if (def.TableConstraints.Count > 0 || c.SchemaObjectName.BaseIdentifier.Value.StartsWith("#"))
+            {
+                throw No(c);
+            }
             var cols = new List<string>();
             foreach (var d in def.ColumnDefinitions)
             {
@@ -542,21 +394,13 @@ namespace SqlServerStandIn
                 {
                     foreach (var x in d.Constraints)
                     {
-                        s += x is NullableConstraintDefinition nc ? (nc.Nullable ? "" : " NOT NULL") : x is UniqueConstraintDefinition uc ? (!uc.IsPrimaryKey ? " UNIQUE" : ident ? "" : " PRIMARY KEY") : throw No(x);
+                        s += (x as NullableConstraintDefinition ?? throw No(x)).Nullable ? "" : " NOT NULL";
                     }
                     s += (d.DefaultConstraint != null ? " DEFAULT (" + E(d.DefaultConstraint.Expression) + ")" : "") + (k == 's' ? " COLLATE NOCASE" : "");
                 }
                 cols.Add(s);
             }
-            foreach (var x in def.TableConstraints)
-            {
-                var uc = x as UniqueConstraintDefinition ?? throw No(x);
-                if (!uc.IsPrimaryKey || !ident)
-                {
-                    cols.Add((uc.IsPrimaryKey ? "PRIMARY KEY (" : "UNIQUE (") + string.Join(", ", uc.Columns.Select(y => Last(y.Column))) + ")");
-                }
-            }
-            return "CREATE " + (c.SchemaObjectName.BaseIdentifier.Value.StartsWith("#") ? "TEMP " : "") + "TABLE " + Table(c.SchemaObjectName) + " (" + string.Join(", ", cols) + ")";
+            return "CREATE TABLE " + Table(c.SchemaObjectName) + " (" + string.Join(", ", cols) + ")";
         }
     }
 }
