@@ -560,11 +560,11 @@ namespace ERPOMS
                                         {
                                             sanmin = "扫描时间：" + tmpmd.ScanDate.Value.ToString("yyyy-MM-dd HH:mm") + "<br/>";
                                         }
-                                        tmpdesc = tmpdesc + tmpmd.TrackCode + tmpextstr + "<br/>重量" + tmpmd.Weight + "g" + sanmin + "<br/>";
+                                        tmpdesc = tmpdesc + HttpUtility.HtmlEncode(tmpmd.TrackCode) + tmpextstr + "<br/>重量" + tmpmd.Weight + "g" + sanmin + "<br/>";
                                     }
                                     else
                                     {
-                                        tmpdesc = tmpdesc + tmpmd.TrackCode + tmpextstr + "<br/>";
+                                        tmpdesc = tmpdesc + HttpUtility.HtmlEncode(tmpmd.TrackCode) + tmpextstr + "<br/>";
                                     }
                                     if (tmpfirsttrc == "")
                                     {
@@ -1386,8 +1386,7 @@ namespace ERPOMS
         public string GetOrderPostCodeOne(string OrderIds, int PostId, int CompanyId, string SKU, int Num, int IsSpare, decimal? weight, decimal? cd, decimal? kd, decimal? gd, int IsQS)
         {
             PagesNew.Login(Session);
-            if (CompanyId == 0)
-                CompanyId = Convert.ToInt32(Session["CompanyId"]);
+            CompanyId = Convert.ToInt32(Session["CompanyId"]);
             TradeModel.JC_PostAddress addrmd = new TradeModel.JC_PostAddress();
             TradeData.BaseService catserv = new TradeData.BaseService();
             addrmd = catserv.GetAddressModel2(PostId);
@@ -1841,7 +1840,7 @@ namespace ERPOMS
             TradeData.DD_OrderData dser = new TradeData.DD_OrderData();
             if (PostId != 104)
             {
-                if (dser.IsOrderTrackCode(OrderId, trackcode) > 0)
+                if (dser.IsOrderTrackCode(OrderId, trackcode.Trim()) > 0)
                     return "该跟踪码已经存在";
             }
             int CompanyId = Convert.ToInt32(Session["CompanyId"]);
@@ -2151,9 +2150,13 @@ namespace ERPOMS
                 if (md.OrderCode.StartsWith("H"))
                     md.OrderCode = md.OrderCode.Substring(1);
                 string orderstr = api.GetOrderstr(md.OrderCode, ref errmsg);
+                if (errmsg != "")
+                    throw new Exception(errmsg);
                 Newtonsoft.Json.Linq.JObject orderjson = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(orderstr);
                 string buyerid = orderjson["buyerloginid"].ToString();
                 api.BackLeaveWord(md.OrderCode, buyerid, md.BackContent, "order_msg", ref errmsg);
+                if (errmsg != "")
+                    throw new Exception(errmsg);
                 TradeManage.Pages.SaveLog(UserId, "回复留言", md.OrderCode.ToString() + "留言", 0);
             }
         }
@@ -2222,6 +2225,7 @@ namespace ERPOMS
                     if (md.Width2 == null || md.Length2 == null || md.Height2 == null || md.Length2 <= 0 || md.Width2 <= 0 || md.Height2 <= 0)
                     {
                         weight = 0;
+                        break;
                     }
                     if (md.Width2 > width)
                         width = md.Width2.Value;

@@ -604,10 +604,10 @@ select ErrorInfo=isnull(ErrorInfo,'')+isnull(PostError,''),OrderId from DT_Order
 select a.Id,a.OrderId,a.DetailId,a.GoodsNum,a.RMBMoney,a.MoneyCode,LockNum=case when d.matestate=2 then a.GoodsNum else 0 end,a.PostInfo,GoodsName=case when b.DetailId is not null then b.GoodsName else a.GoodsName end,
 GoodsSKU=b.TypeDesc,CKGoodsNum=isnull(b.WestNum,0),SpareNum=isnull(b.EastNum,0),GoodsInNum=isnull(b.GoodsInNum,0),GoodsInNum2=isnull(b.GoodsHJNum14,0),ChaseId=isnull(b.GoodsHJNum15,0),GoodsInNum3=isnull(b.GoodsInNum,0),GoodsLeftNum=isnull(b.WestNum,0)+isnull(b.EastNum,0)+isnull(b.GoodsHJNum14,0)+isnull(b.GoodsHJNum15,0)-isnull(b.GoodsPlanNum,0),
 OutNum=case when d.State=2 then a.GoodsNum else 0 end,d.PlatId,productImgUrl2=a.productImgUrl,productImgUrl=case when d.PlatId<>2 and a.productImgUrl is not null and a.productImgUrl<>'' then a.productImgUrl when b.FirstImgUrl is not null and b.FirstImgUrl<>'' then b.FirstImgUrl else b.ImgUrl end,a.GoodsDesc,b.GoodsCode,b.GoodsOldCode,b.GoodsId,b.TypeCode,b.TypeDesc,a.OldTypeCode,a.OldTypeDesc,GoodsFee=a.GoodsFee+isnull(a.GoodsRate,0)*0.01*a.GoodsFee,a.TCFee,GoodsPrice=case when f.Price is not null and f.Price>0 then f.Price+isnull(f.PostPrice,0) else   b.InPrice end,b.Solid2,BGPrice=b.FeeRate,JoinOrderCode=e.RevFax,Weight=isnull(b.Weight2,0),PostionCode=cast(isnull(b.GoodsHJNum11,0) as nvarchar(10)),a.adfee,case when d.PlatId=2 then b.muserid   when d.PlatId=3 then b.guserid_ebay when d.PlatId=6 then b.guserid_wlmart 
-when d.PlatId=15 then b.guserid_shopify when d.PlatId=18 then b.guserid_wayfair when d.PlatId=21 then b.guserid_sheIn end muserid ,b.WestNum,b.EastNum  from DT_OrderGoods a
+when d.PlatId=15 then b.guserid_shopify when d.PlatId=18 then b.guserid_wayfair when d.PlatId=21 then b.guserid_sheIn when d.PlatId=22 then b.guserid_tiktok when d.PlatId=23 then b.guserid_temu end muserid ,b.WestNum,b.EastNum  from DT_OrderGoods a
 inner join DT_OrderInfo d on a.OrderId=d.OrderId
 inner join DT_OrderXXInfo e on a.OrderId=e.OrderId
-left join (select c.GoodsName,c.GoodsCode,c.GoodsOldCode,ImgUrl=c.FirstImgUrl,d.*,c.InPrice,Solid2=c.Solid,FeeRate=isnull(c.FeeRate,0),c.Weight2,c.muserid,c.guserid_wlmart,c.guserid_shopify,c.guserid_ebay,c.guserid_wayfair,c.guserid_sheIn from HW_GoodsInfo c
+left join (select c.GoodsName,c.GoodsCode,c.GoodsOldCode,ImgUrl=c.FirstImgUrl,d.*,c.InPrice,Solid2=c.Solid,FeeRate=isnull(c.FeeRate,0),c.Weight2,c.muserid,c.guserid_wlmart,c.guserid_shopify,c.guserid_ebay,c.guserid_wayfair,c.guserid_sheIn,c.guserid_tiktok,c.guserid_temu from HW_GoodsInfo c
 inner join HW_GoodsDetail d on c.GoodsId=d.GoodsId)b on a.DetailId=b.DetailId
 left join  (select OrderGoodsId,Price=MAX(price),PostPrice=MAX(PostPrice) from HW_GoodsInDetail where OrderGoodsId>0 group by OrderGoodsId) f on a.Id=f.OrderGoodsId
 where  a.OrderId in (" + OrderIds + ")) z left join  JC_UserInfo u on z.muserid=u.UserId";
@@ -1171,9 +1171,9 @@ b.TotalWeight,b.TotalSoild,b.MoneyType,b.CustomID,b.SKU,b.RevName,b.RevCountry,b
             // 0.035274, so 500 gives 17.637. Price is the smallest positive value among the
             // order's Fee6, Fee7 and Fee8. Solid is the unit value times the line quantity.
             string strSql = @"
-select a.Id,a.OrderId,d.PlatId,a.DetailId,a.GoodsNum,GoodsPrice=isnull(c.FeeRate,0),a.MoneyCode,a.LockNum,a.ChaseId,a.GoodsSKU,a.PostInfo,SKUState=case when a.DetailId>0 then '已经分配' else '未分配' end,GoodsName=case when c.GoodsName is null then a.GoodsName else c.GoodsName end,productImgUrl=case when productImgUrl is not null and productImgUrl<>'' then productImgUrl else '../images/no.jpg' end,TypeDesc=a.GoodsDesc,GoodsDesc=case when a.detailid<=0 then '' when  a.detailid>0 and c.GoodsCode is not null and c.GoodsCode<>'' then c.GoodsCode+' '+b.TypeCode+'['+b.TypeDesc+']' else c.GoodsOldCode+' '+b.TypeCode+'['+b.TypeDesc+']'  end,a.OldNum,c.GoodsCode,GoodsId=isnull(c.GoodsId,0),OldTypeDesc=case when  a.OldTypeDesc is not null and a.OldTypeDesc<>'' then '改为'+a.OldTypeDesc+'发' else '' end,a.OldTypeCode,Weight=case when  c.Weight2 is not null and c.Weight2>0 then c.Weight2 when  c.Weight is not null and c.Weight>0  then  c.Weight*0.035274 else null end,c.Width2,Length2=c.Long2,c.Height2,InPrice=isnull(c.InPrice,0),c.Solid, Weight2=case when a.Fee6>0 and (a.Fee6<a.Fee7 or a.Fee7 is null) and (a.Fee6<a.Fee8 or a.Fee8  is  null) then a.Fee6 
- when a.Fee7>0 and (a.Fee7<a.Fee6  or a.Fee6 is null) and (a.Fee7<a.Fee8  or a.Fee8 is null) then a.Fee7 when a.Fee8>0 and (a.Fee8<a.Fee6   or a.Fee6 is null) and (a.Fee8<a.Fee7  or a.Fee7 is null) then a.Fee8  end,Price=case when d.Fee6>0 and (d.Fee6<d.Fee7 or d.Fee7 is null) and (d.Fee6<d.Fee8 or d.Fee8  is  null) then d.Fee6 
- when d.Fee7>0 and (d.Fee7<d.Fee6  or d.Fee6 is null) and (d.Fee7<d.Fee8  or d.Fee8 is null) then d.Fee7 when d.Fee8>0 and (d.Fee8<d.Fee6   or d.Fee6 is null) and (d.Fee8<d.Fee7  or d.Fee7 is null) then d.Fee8 end,Solid=isnull(c.Solid,0)*isnull(a.GoodsNum,0) from DT_OrderGoods a
+select a.Id,a.OrderId,d.PlatId,a.DetailId,a.GoodsNum,GoodsPrice=isnull(c.FeeRate,0),a.MoneyCode,a.LockNum,a.ChaseId,a.GoodsSKU,a.PostInfo,SKUState=case when a.DetailId>0 then '已经分配' else '未分配' end,GoodsName=case when c.GoodsName is null then a.GoodsName else c.GoodsName end,productImgUrl=case when productImgUrl is not null and productImgUrl<>'' then productImgUrl else '../images/no.jpg' end,TypeDesc=a.GoodsDesc,GoodsDesc=case when a.detailid<=0 then '' when  a.detailid>0 and c.GoodsCode is not null and c.GoodsCode<>'' then c.GoodsCode+' '+b.TypeCode+'['+b.TypeDesc+']' else c.GoodsOldCode+' '+b.TypeCode+'['+b.TypeDesc+']'  end,a.OldNum,c.GoodsCode,GoodsId=isnull(c.GoodsId,0),OldTypeDesc=case when  a.OldTypeDesc is not null and a.OldTypeDesc<>'' then '改为'+a.OldTypeDesc+'发' else '' end,a.OldTypeCode,Weight=case when  c.Weight2 is not null and c.Weight2>0 then c.Weight2 when  c.Weight is not null and c.Weight>0  then  c.Weight*0.035274 else null end,c.Width2,Length2=c.Long2,c.Height2,InPrice=isnull(c.InPrice,0),c.Solid, Weight2=case when a.Fee6>0 and (a.Fee6<=a.Fee7 or isnull(a.Fee7,0)<=0) and (a.Fee6<=a.Fee8 or isnull(a.Fee8,0)<=0) then a.Fee6 
+ when a.Fee7>0 and (a.Fee7<=a.Fee6  or isnull(a.Fee6,0)<=0) and (a.Fee7<=a.Fee8  or isnull(a.Fee8,0)<=0) then a.Fee7 when a.Fee8>0 and (a.Fee8<=a.Fee6   or isnull(a.Fee6,0)<=0) and (a.Fee8<=a.Fee7  or isnull(a.Fee7,0)<=0) then a.Fee8  end,Price=case when d.Fee6>0 and (d.Fee6<=d.Fee7 or isnull(d.Fee7,0)<=0) and (d.Fee6<=d.Fee8 or isnull(d.Fee8,0)<=0) then d.Fee6 
+ when d.Fee7>0 and (d.Fee7<=d.Fee6  or isnull(d.Fee6,0)<=0) and (d.Fee7<=d.Fee8  or isnull(d.Fee8,0)<=0) then d.Fee7 when d.Fee8>0 and (d.Fee8<=d.Fee6   or isnull(d.Fee6,0)<=0) and (d.Fee8<=d.Fee7  or isnull(d.Fee7,0)<=0) then d.Fee8 end,Solid=isnull(c.Solid,0)*isnull(a.GoodsNum,0) from DT_OrderGoods a
 inner join DT_OrderInfo d on a.OrderId=d.OrderId
 left join HW_GoodsDetail b on a.DetailId=b.DetailId
 left join HW_GoodsInfo c on b.GoodsId=c.GoodsId
@@ -1337,15 +1337,16 @@ end
         /// </summary>
         /// <param name="OrderId"></param>
         /// <returns></returns>
-        public static DT_OrderBackMoneyApply GetOrderBackMoneyModel2(int OrderId)
+        public static DT_OrderBackMoneyApply GetOrderBackMoneyModel2(int OrderId, int CompanyId)
         {
             DT_OrderBackMoneyApply model = null;
 
-            string strSql = @"select a.Id,a.OrderId,a.OrderCode,a.GoodsCode,a.BackReason1,a.BackReason2,a.BackReason3,a.Remark,OrderPrice=c.TotalPrice,a.BackPrice,a.PlanPrice,a.FactPrice,a.InName,a.InUserId,a.DeptName,a.DeptRemark,a.CompanyRemark,a.CompanyRemark2,a.CompanyName1,a.Indate,a.CompanyDate1,a.CompanyDate2,a.CompanyAgree1,a.CompanyAgree2,a.CompanyUserId,a.ShopId,a.MoneyCode1,a.MoneyCode2,a.MoneyCode3,a.MoneyCode4,a.ImageIds,a.BackDate,a.PostCode,a.PostFee,a.PostFee2,a.BackState,a.BackState2,a.BackType,a.OrderState,a.GoodState,a.BackAdvise,a.BackAdvise2,c.OrderDate,BackStateName=case when a.BackState=2 then '外箱破损重新包装入库' when a.BackState=1 then '正常入库' when a.BackState=3 then '破损报废' when a.BackState=4 then '丢失' else '未到货' end,b.ShopName from DT_OrderBackMoneyApply a inner join jc_shop b on a.ShopId=b.ShopId inner join DT_OrderInfo c on a.OrderId=c.OrderId where a.OrderId=@OrderId";
+            string strSql = @"select a.Id,a.OrderId,a.OrderCode,a.GoodsCode,a.BackReason1,a.BackReason2,a.BackReason3,a.Remark,OrderPrice=c.TotalPrice,a.BackPrice,a.PlanPrice,a.FactPrice,a.InName,a.InUserId,a.DeptName,a.DeptRemark,a.CompanyRemark,a.CompanyRemark2,a.CompanyName1,a.Indate,a.CompanyDate1,a.CompanyDate2,a.CompanyAgree1,a.CompanyAgree2,a.CompanyUserId,a.ShopId,a.MoneyCode1,a.MoneyCode2,a.MoneyCode3,a.MoneyCode4,a.ImageIds,a.BackDate,a.PostCode,a.PostFee,a.PostFee2,a.BackState,a.BackState2,a.BackType,a.OrderState,a.GoodState,a.BackAdvise,a.BackAdvise2,c.OrderDate,BackStateName=case when a.BackState=2 then '外箱破损重新包装入库' when a.BackState=1 then '正常入库' when a.BackState=3 then '破损报废' when a.BackState=4 then '丢失' else '未到货' end,b.ShopName from DT_OrderBackMoneyApply a inner join jc_shop b on a.ShopId=b.ShopId inner join DT_OrderInfo c on a.OrderId=c.OrderId where a.OrderId=@OrderId and c.CompanyId=@CompanyId";
 
             Database database = DatabaseFactory.CreateDatabase();
             DbCommand dc = database.GetSqlStringCommand(strSql);
             database.AddInParameter(dc, "@OrderId", System.Data.DbType.Int32, OrderId);
+            database.AddInParameter(dc, "@CompanyId", System.Data.DbType.Int32, CompanyId);
 
             DataTable dt = database.ExecuteDataTable(dc);
             if (dt.Rows.Count > 0)
@@ -2448,6 +2449,7 @@ where b.CompanyId=@CompanyId and  (@SKU='' or a.SKU1 like '%'+@SKU+'%' or a.SKU2
 inner join HW_GoodsInfo b  with(nolock) on a.GoodsId=b.GoodsId
 WHERE (a.TypeCode LIKE '%'+@SkuPart1+'%' OR a.TypeDesc LIKE '%'+@SkuPart1+'%' OR b.GoodsCode LIKE '%'+@SkuPart1+'%' OR b.GoodsOldCode LIKE '%'+@SkuPart1+'%' OR b.GoodsName LIKE '%'+@SkuPart1+'%')
 and (a.TypeCode LIKE '%'+@SkuPart2+'%' OR a.TypeDesc LIKE '%'+@SkuPart2+'%' OR b.GoodsCode LIKE '%'+@SkuPart2+'%' OR b.GoodsOldCode LIKE '%'+@SkuPart2+'%' OR b.GoodsName LIKE '%'+@SkuPart2+'%')
+and b.CompanyId=@CompanyId and (@IsDH=0 or a.NoGoods=1)  and (@IsSafe=0 or a.SafeNum>0)
 ";
             }
 

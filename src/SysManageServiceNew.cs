@@ -39,12 +39,13 @@ namespace ERPOMS
         public Boolean Login(string UserName, string PassWord, string ul, string LoginIp)
         {
             Int32 IsInnerNetwork = 0;
-
-            if (ul.Contains("192.168."))
+            // The address the request comes from, not what the page sends (ul, LoginIp), tells an inner login.
+            string RemoteIp = Context.Request.UserHostAddress;
+            if (RemoteIp.StartsWith("192.168."))
                 IsInnerNetwork = 1;
-            if (ul.Contains("http://localhost:"))
+            if (RemoteIp == "127.0.0.1")
                 IsInnerNetwork = 1;
-            JC_UserInfo user = DataNew.Login(UserName, PassWord, LoginIp, IsInnerNetwork);
+            JC_UserInfo user = DataNew.Login(UserName, PassWord, RemoteIp, IsInnerNetwork);
             if (user == null)
             {
                 return false;
@@ -410,7 +411,7 @@ namespace ERPOMS
         {
             PagesNew.Login(Session);
             TradeData.DD_OrderData bll = new TradeData.DD_OrderData();
-            DT_OrderBackMoneyApply model = DataNew.GetOrderBackMoneyModel2(OrderId);
+            DT_OrderBackMoneyApply model = DataNew.GetOrderBackMoneyModel2(OrderId, Convert.ToInt32(Session["CompanyId"]));
             if (model != null && model.ImageIds != null && model.ImageIds != "")
             {
                 List<JC_Resource> imglist = DataNew.GetListJC_Resource(model.ImageIds.Trim(','));

@@ -115,6 +115,19 @@ select @OrderId", code, postCode));
             DataRow row = Site.Sql("select Fee6,Fee7,Fee8,Fee11,Fee12,Fee13 from DT_OrderInfo where OrderId=@p0", orderId).Rows[0];
             Assert.Equal(new[] { 7.70m, 11.95m, 12.80m, 7.70m, 11.95m, 12.80m }, row.ItemArray.Select(Convert.ToDecimal).ToArray());
             Assert.Equal(12.80m, Fee("Fee13", "DT_OrderInfoNew", orderId));
+
+            // an order whose first line has no box size is skipped, whatever its later lines hold
+            string code = "FN" + Site.NewId();
+            int partial = NewOrder(code, "73301");
+            Site.Sql("update HW_GoodsInfo set Long2=null where GoodsCode=@p0", code);
+            Site.Sql(@"declare @GoodsId int, @DetailId int
+insert into HW_GoodsInfo(CompanyId,GoodsCode,GoodsName,Weight2,Long2,Width2,Height2) values(1,@p1,@p1,16,12,10,8)
+set @GoodsId=SCOPE_IDENTITY()
+insert into HW_GoodsDetail(GoodsId,TypeCode,TypeDesc,SKU1) values(@GoodsId,'B','B',@p1)
+set @DetailId=SCOPE_IDENTITY()
+insert into DT_OrderGoods(OrderId,DetailId,GoodsNum,GoodsSKU,GoodsName,MoneyCode) values(@p0,@DetailId,1,@p1,@p1,'USD')", partial, code + "B");
+            Site.Call(client, "DD_OrderServiceNew", "GetFedexFeeNo", new { list = new[] { new { OrderId = partial } } });
+            Assert.Equal(DBNull.Value, Site.Scalar("select Fee6 from DT_OrderInfo where OrderId=@p0", partial));
         }
 
         [Fact]
@@ -144,12 +157,14 @@ select @OrderId", code, postCode));
             int first = NewOrder("PC" + Site.NewId(), "73301");
             int second = NewOrder("PC" + Site.NewId(), "73302");
             string ids = first + "," + second + ",";
+            Func<string, int, int, string> post = (orderIds, postId, companyId) => (string)Site.Call(client, "DD_OrderServiceNew", "GetOrderPostCodeOne",
+                new { OrderIds = orderIds, PostId = postId, CompanyId = companyId, SKU = "", Num = 0, IsSpare = 0, weight = (decimal?)null, cd = (decimal?)null, kd = (decimal?)null, gd = (decimal?)null, IsQS = 0 });
 
             foreach (int postId in new[] { 228, 241 })
             {
-                JToken answer = Site.Call(client, "DD_OrderServiceNew", "GetOrderPostCodeOne", new { OrderIds = ids, PostId = postId, CompanyId = 0, SKU = "", Num = 0, IsSpare = 0, weight = (decimal?)null, cd = (decimal?)null, kd = (decimal?)null, gd = (decimal?)null, IsQS = 0 });
+                string answer = post(ids, postId, 0);
 
-                Assert.Equal("", (string)answer);
+                Assert.Equal("", answer);
                 foreach (int orderId in new[] { first, second })
                 {
                     DataTable codes = Site.Sql("select TrackCode from DT_TrackCodeApply where OrderId=@p0 and PostId=@p1", orderId, postId);
@@ -160,9 +175,15 @@ select @OrderId", code, postCode));
 
             string code = "PC" + Site.NewId();
             int noPostCode = NewOrder(code, "");
-            string refusal = (string)Site.Call(client, "DD_OrderServiceNew", "GetOrderPostCodeOne", new { OrderIds = noPostCode + ",", PostId = 241, CompanyId = 0, SKU = "", Num = 0, IsSpare = 0, weight = (decimal?)null, cd = (decimal?)null, kd = (decimal?)null, gd = (decimal?)null, IsQS = 0 });
-            Assert.Equal(code + "收件人邮编没填", refusal);
+            Assert.Equal(code + "收件人邮编没填", post(noPostCode + ",", 241, 0));
             Assert.Equal(0, Convert.ToInt32(Site.Scalar("select count(0) from DT_TrackCodeApply where OrderId=@p0", noPostCode)));
+
+            // the carrier account is the user's company's, whatever CompanyId the page sends
+            int other = Convert.ToInt32(Site.Scalar("insert into JC_Company (CompanyName, SimpleName, State) values ('Other', 'Other', 1) select SCOPE_IDENTITY()"));
+            Site.Sql("insert into JC_ExpressPost(ExpressID, CompanyId, Name, IsUse, customercode) values (228, @p0, N'Fedex SmartPost', 1, N'SMART_POST')", other);
+            int third = NewOrder("PC" + Site.NewId(), "73303");
+            Assert.Equal("", post(third + ",", 228, other));
+            Assert.StartsWith("96", (string)Site.Scalar("select TrackCode from DT_TrackCodeApply where OrderId=@p0", third));
         }
 
         [Fact]
@@ -183,6 +204,12 @@ select @OrderId", code, postCode));
                 Assert.Equal("Shipped today", (string)message["content"]);
                 Assert.Equal(code, (string)message["orderCode"]);
                 Assert.Equal(1, Convert.ToInt32(Site.Scalar("select count(0) from LY_Content where ShopId=@p0 and OrderCode=@p1", shopId, code)));
+
+                // the platform's refusal reaches the user, and no reply is logged as sent
+                string missing = Site.NewId().ToString();
+                Assert.Contains("order not found: " + missing, Assert.Throws<InvalidOperationException>(() => Site.Call(client, "DD_OrderServiceNew", "SaveLY_Content",
+                    new { list = new[] { new { ShopId = shopId, OrderCode = missing, BackContent = "Shipped today" } } })).Message);
+                Assert.Equal(0, Convert.ToInt32(Site.Scalar("select count(0) from DT_OrderLog where Content=@p0", missing + "留言")));
             }
             finally
             {

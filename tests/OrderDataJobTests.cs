@@ -88,14 +88,15 @@ namespace ERPOMS.Tests
             int order = Order(plat: plat);
             Site.Sql("update DT_OrderInfo set Fee6=5, Fee8=4 where OrderId=@p0", order);
             int line = Insert("insert into DT_OrderGoods (OrderId, DetailId, GoodsNum, Fee6, Fee8) values (@p0, @p1, 2, 5, 4)", order, detail);
-            int loose = Insert("insert into DT_OrderGoods (OrderId, DetailId, GoodsNum, GoodsName) values (@p0, 0, 1, 'loose')", order);
+            int loose = Insert("insert into DT_OrderGoods (OrderId, DetailId, GoodsNum, GoodsName, Fee6, Fee7, Fee8) values (@p0, 0, 1, 'loose', 0, 3, 3)", order);
             int place = Insert("insert into CK_StorePostion (StoreId, PostionCode) values (1, 'A-01')");
             Site.Sql("insert into HW_GoodsInDetail (OrderGoodsId, PostionId, Price, PostPrice, HWCFee, GoodsRate) values (@p0, @p1, 32, 3.2, 1.5, 20)", line, place);
 
             JToken list = Ord("GetOrderGoodsListForTM", new { OrderId = order });
             // Weight2: the smallest positive of the line's Fee6/Fee7/Fee8, Fee7 being unset; Price: InPrice x GoodsNum / USD rate
             Assert.Equal("已经分配|Lamp|GC 01[red]|A-01|17.637|4|20|170|2|0", Fields(list.Single(t => (int)t["Id"] == line), "SKUState GoodsName GoodsDesc PostionCode Weight Weight2 Price HWCFee RMBMoney PostPrice"));
-            Assert.Equal("未分配|loose|../images/no.jpg||0|0", Fields(list.Single(t => (int)t["Id"] == loose), "SKUState GoodsName productImgUrl GoodsDesc Price HWCFee"));
+            // a zero fee counts as unset, and of two equal fees either is the smallest
+            Assert.Equal("未分配|loose|../images/no.jpg||0|0|3", Fields(list.Single(t => (int)t["Id"] == loose), "SKUState GoodsName productImgUrl GoodsDesc Price HWCFee Weight2"));
             Assert.Equal("20.00|2.00|170.00|11|3|2", Fields(list[0], "OldTypeDesc OldTypeCode MoneyCode GoodsCB GoodsCB2 RMBMoney"));
         }
 

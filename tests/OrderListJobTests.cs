@@ -59,12 +59,14 @@ select cast(SCOPE_IDENTITY() as int)", shopId, code, state, new DateTime(2026, 1
             int detailId = Convert.ToInt32(Site.Scalar("insert into HW_GoodsDetail(GoodsId,TypeCode,TypeDesc,SKU1) values(@p0,'01','Red',@p1) select cast(SCOPE_IDENTITY() as int)", goodsId, "S" + uid));
             Site.Sql("insert into DT_OrderGoods(OrderId,DetailId,GoodsNum,GoodsSKU,adfee) values(@p0,@p1,2,@p2,1)", orderId, detailId, "S" + uid);
             Site.Sql("insert into DT_TrackCodeApply(OrderId,OrderCode,TrackCode,State,TrackType) values(@p0,@p1,@p2,1,1)", orderId, code, "TRK" + uid);
+            Site.Sql("insert into DT_TrackCodeApply(OrderId,OrderCode,TrackCode,State,TrackType) values(@p0,@p1,@p2,1,1)", orderId, code, "R&D" + uid);
             Site.Sql("insert into DT_Fees(orderid,yj,sjyf,yf,sjcb,cb,tc,ck,moneyrate) values(@p0,10,5,8,71,35.5,2,3,7.1)", orderId);
 
             JToken order = Site.Call(Site.Login(), "DD_OrderServiceNew", "GetListOrderForTM22", List(code, shopId, 0, 1, 1))["DataSource"][0];
 
             Assert.Equal("Red", (string)order["GoodsList"].Single()["TypeDesc"]);
             Assert.Contains("TRK" + uid, (string)order["TrackInfo"]);
+            Assert.Contains("R&amp;D" + uid + "<br/>", (string)order["TrackInfo"]);
             Assert.Equal("TRK" + uid, (string)order["TrackCode"]);
             // 100 - yj 10 - sjcb 71/7.1 - sjyf 5 - tc 2 - ad 1; estimated: 100 - 10 - cb 35.5/7.1 - yf 8 - tc 2 - ad 1
             Assert.Equal(72m, (decimal)order["LR"]);

@@ -57,6 +57,11 @@ namespace ERPOMS.Tests
             Assert.Equal(goodsId, (int)goods["GoodsId"]);
             Assert.Equal(10, (int)goods["GoodsNum"]);
             Assert.Equal(8, (int)goods["LeftNum"]);
+
+            // a search of two words keeps the options: no product of the two is out of stock
+            Func<int, int> twoWords = isDH => (int)Site.Call(Site.Login(), "DD_OrderServiceNew", "GetListHW_GoodsInfoNewForTM", new { SKU = code + " Red", IsDH = isDH, IsBH = 0, PageIndex = 1, PageSize = 20, Sort = "" })["RowCount"];
+            Assert.Equal(1, twoWords(0));
+            Assert.Equal(0, twoWords(1));
         }
     }
 }

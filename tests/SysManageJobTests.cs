@@ -1,8 +1,12 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static ERPOMS.Tests.JobData;
@@ -64,6 +68,24 @@ namespace ERPOMS.Tests
             return (bool)Site.Call(client, "SysManageServiceNew", "Login", new { UserName = user, PassWord = password, ul, LoginIp = ip });
         }
 
+        /// <summary>Login as the page sends it, over a connection from the given loopback address.</summary>
+        public static bool LoginFrom(string address, string user, string password, string ul, string ip)
+        {
+            Uri site = new Uri(Site.Url);
+            byte[] body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { UserName = user, PassWord = password, ul, LoginIp = ip }));
+            byte[] head = Encoding.ASCII.GetBytes("POST " + site.AbsolutePath + "SysManageServiceNew.asmx/Login HTTP/1.0\r\nHost: " + site.Authority
+                + "\r\nContent-Type: application/json\r\nContent-Length: " + body.Length + "\r\n\r\n");
+            using (TcpClient tcp = new TcpClient(new IPEndPoint(IPAddress.Parse(address), 0)))
+            {
+                tcp.Connect(site.Host, site.Port);
+                NetworkStream stream = tcp.GetStream();
+                stream.Write(head, 0, head.Length);
+                stream.Write(body, 0, body.Length);
+                string answer = new StreamReader(stream, Encoding.UTF8).ReadToEnd();
+                return (bool)JObject.Parse(answer.Substring(answer.IndexOf("\r\n\r\n") + 4))["d"];
+            }
+        }
+
         public static HttpClient As(int user)
         {
             HttpClient client = Client();
@@ -93,17 +115,19 @@ namespace ERPOMS.Tests
         public void LoginChecksThePasswordAndLetsNoLoginUsersInOnlyFromInside()
         {
             int inner = User(1, isLogin: 0), outer = User(1);
-            string ip = "10.1." + (inner % 200) + "." + (outer % 200);
+            // inside is told by the address the request comes from (listed, 192.168.*, or this machine), not by what the page sends
+            string ip = "127.0.0.3";
             Site.Sql("insert into JC_InnerIp (InnerIp) values (@p0)", ip);
             HttpClient client = Client();
             Func<int, string, string, string, bool> login = (u, pw, ul, at) => Login(client, "u" + u, pw ?? "pw" + u, ul, at);
+            Func<string, int, string, string, bool> from = (address, u, ul, at) => LoginFrom(address, "u" + u, "pw" + u, ul, at);
 
             Assert.False(login(outer, "wrong", "http://erp.example.com/", ""));
-            Assert.True(login(outer, null, "http://erp.example.com/", ""));
-            Assert.False(login(inner, null, "http://erp.example.com/", "10.250.0.1"));
-            Assert.True(login(inner, null, "http://localhost:8080/", ""));
-            Assert.True(login(inner, null, "http://192.168.1.9/", ""));
-            Assert.True(login(inner, null, "http://erp.example.com/", ip));
+            Assert.True(from("127.0.0.2", outer, "http://erp.example.com/", ""));
+            Assert.False(from("127.0.0.2", inner, "http://erp.example.com/", ""));
+            Assert.False(from("127.0.0.2", inner, "http://192.168.1.9/", ip));
+            Assert.True(from(ip, inner, "http://erp.example.com/", ""));
+            Assert.True(login(inner, null, "http://erp.example.com/", ""));
             // the session now holds that user
             Assert.Equal(inner + "|N" + inner, Fields(Sys(client, "GetListUserInfoFromGroup2", new { iscp = 1 }).Single(), "UserId Name"));
         }
@@ -270,6 +294,8 @@ namespace ERPOMS.Tests
             Site.Sql(@"insert into DT_OrderBackMoneyApply (OrderId, ShopId, BackState, ImageIds, CompanyAgree1, CompanyRemark, CompanyName1, CompanyDate1, CompanyAgree2, CompanyRemark2, CompanyDate2)
                 values (@p0, @p1, 2, @p2, '同意', ' ok', 'Fin', '2024-05-06 07:08:00', '准', ' r2', '2024-05-07 09:10:00')", reviewed, shop, "," + img1 + "," + img2 + ",");
             Site.Sql("insert into DT_OrderBackMoneyApply (OrderId, ShopId) values (@p0, @p1)", plain, shop);
+            int foreign = Insert("insert into DT_OrderInfo (ShopId, CompanyId, TotalPrice) values (@p0, @p1, 5)", shop, Company());
+            Site.Sql("insert into DT_OrderBackMoneyApply (OrderId, ShopId) values (@p0, @p1)", foreign, shop);
             HttpClient client = Site.Login();
 
             JToken model = Sys(client, "GetOrderBackMoneyModel2", new { OrderId = reviewed });
@@ -277,6 +303,7 @@ namespace ERPOMS.Tests
             Assert.Equal(new[] { "a.jpg", "b.jpg" }, Column(model["imglist"], "FileName"));
             Assert.Equal("|未到货|", Fields(Sys(client, "GetOrderBackMoneyModel2", new { OrderId = plain }), "CompanyContent BackStateName imglist"));
             Assert.Equal(JTokenType.Null, Sys(client, "GetOrderBackMoneyModel2", new { OrderId = -1 }).Type);
+            Assert.Equal(JTokenType.Null, Sys(client, "GetOrderBackMoneyModel2", new { OrderId = foreign }).Type);
         }
     }
 }

@@ -1,7 +1,6 @@
 // ERPOMS pages: JSON calls to the ASMX script services ({"d": answer}) and small table helpers.
 function $(id) { return document.getElementById(id); }
 function esc(v) { return v == null ? '' : String(v).replace(/[&<>"']/g, c => '&#' + c.charCodeAt(0) + ';'); }
-function lines(v) { return String(v || '').split(/<br\s*\/?>/i).map(esc).join('<br>'); }
 function day(v) { const m = /Date\((-?\d+)/.exec(v || ''); return m ? new Date(+m[1]).toISOString().slice(0, 16).replace('T', ' ') : ''; }
 function say(text) { $('msg').textContent = text == null ? '' : text; }
 
@@ -50,7 +49,7 @@ function orderPage(detail) {
                 o => esc(o.GoodsNum), o => esc(o.TotalPrice) + ' ' + esc(o.MoneyCode), o => esc(o.StateName)];
             if (detail) {
                 cols.push(o => (o.GoodsList || []).map(g => esc(g.TypeCode ? (g.GoodsCode || g.GoodsOldCode || '') + '-' + g.TypeCode + ' ' + (g.TypeDesc || '') : g.GoodsSKU) + ' ' + esc(g.GoodsName) + ' ×' + esc(g.GoodsNum)).join('<br>'),
-                    o => lines(o.TrackInfo), o => esc(o.LR), o => esc(o.YGLR));
+                    o => o.TrackInfo || '', o => esc(o.LR), o => esc(o.YGLR));
             }
             fill('orderList', m.DataSource, cols);
             pager('pager', page, size, m.RowCount, load);
