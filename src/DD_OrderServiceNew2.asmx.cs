@@ -328,7 +328,7 @@ namespace ERPOMS
                 model.DataSource = DataNew.GetListDT_OrderInfoForTM2_New(CompanyId, MName, skustring.Trim(), asinstring.Trim(), OrderCodes, -1, IsDH, pc, PageIndex, PageSize, Sort, out RowCount, groupName);
             }
             model.RowCount = RowCount;
-            string tmpstr = "";
+            string orderIds = "";
              
             List<int> shoplist = new List<int>();
 
@@ -340,7 +340,7 @@ namespace ERPOMS
             {
                 foreach (DT_OrderListNew md in model.DataSource)
                 {
-                    tmpstr += md.OrderId + ",";
+                    orderIds += md.OrderId + ",";
                     if (md.Post>0)
                     {
                        var item= explist.Find(n => n.ExpressID == md.Post);
@@ -369,11 +369,11 @@ namespace ERPOMS
                 }
             }
             List<HW_BuyLinkNew> buylist = new List<HW_BuyLinkNew>();
-            if (tmpstr != "")
+            if (orderIds != "")
             {
-                mstruclist = DataNew.GetListUSMap4(tmpstr.Trim(','));
-                List<DT_OrderError> orderrecordlist = DataNew.GetErrorList(tmpstr.Trim(','));
-                buylist = DataNew.GetListMBLinkOrder(tmpstr.Trim(','));
+                mstruclist = DataNew.GetListUSMap4(orderIds.Trim(','));
+                List<DT_OrderError> orderrecordlist = DataNew.GetErrorList(orderIds.Trim(','));
+                buylist = DataNew.GetListMBLinkOrder(orderIds.Trim(','));
                 if (orderrecordlist != null && orderrecordlist.Count > 0)
                 {
                     foreach (DT_OrderListNew md in model.DataSource)
@@ -395,25 +395,25 @@ namespace ERPOMS
             List<DT_Fees> feelist = null;
             if (IsDetail == 1 && model.DataSource != null)
             {
-                if (tmpstr != "")
+                if (orderIds != "")
                 {
-                    List<DT_OrderGoodsListNew> goodsList = DataNew.GetOrderGoodsListNew2_New(tmpstr.Trim(','));
+                    List<DT_OrderGoodsListNew> goodsList = DataNew.GetOrderGoodsListNew2_New(orderIds.Trim(','));
                    
-                    List<DT_TrackCodeApply> trcklist = DataNew.GetTrackCodeApplyList(tmpstr.Trim(','));
+                    List<DT_TrackCodeApply> trcklist = DataNew.GetTrackCodeApplyList(orderIds.Trim(','));
                     
-                    feelist = DataNew.GetOrderFees(tmpstr.Trim(','));
+                    feelist = DataNew.GetOrderFees(orderIds.Trim(','));
                     List<GoodsRankModel> rankList = DataNew.GetGoodsRankModelList(string.Join(",", shoplist), startdate, enddate);
-                    List<HW_JZLink> jzlist = DataNew.GetListJZLinkOrder(tmpstr.Trim(','));
+                    List<HW_JZLink> jzlist = DataNew.GetListJZLinkOrder(orderIds.Trim(','));
 
 
                     List<GoodAD_LastWeek_Spend> goodWeekAdFeeList = DataNew.GetAllGoodWeekAdSpend();
-                    List<GoodAD_LastWeek_Spend> goodLast2DayAdFeeList = DataNew.GetGoodsLast2DayAdFeeListByOrders(tmpstr.TrimEnd(','));
+                    List<GoodAD_LastWeek_Spend> goodLast2DayAdFeeList = DataNew.GetGoodsLast2DayAdFeeListByOrders(orderIds.TrimEnd(','));
                     if (goodsList != null)
                     {
                         foreach (DT_OrderListNew md in model.DataSource)
                         {
-                            bool IsPageFull = true;
-                            bool IsPageEmpty = true;
+                            bool westInStock = true;
+                            bool eastInStock = true;
                             List<DT_OrderGoodsListNew> tmplist = goodsList.FindAll(n => n.OrderId == md.OrderId);
                             decimal totalad = 0;
                             decimal bzadfee = 0;
@@ -423,9 +423,9 @@ namespace ERPOMS
                                 foreach (DT_OrderGoodsListNew mdg in md.GoodsList)
                                 {
                                     if (mdg.WestNum < mdg.GoodsNum)
-                                        IsPageFull = false;
+                                        westInStock = false;
                                     if (mdg.EastNum < mdg.GoodsNum)
-                                        IsPageEmpty = false;
+                                        eastInStock = false;
                                     if (mdg.GoodsId != null && md.ShopId != null)
                                     {
                                         if (goodWeekAdFeeList != null)
@@ -456,13 +456,13 @@ namespace ERPOMS
                                         GoodsRankModel gmd = rankList.Find(n => n.asin == mmd.productImgUrl2 && n.ShopId == md.ShopId && n.OrderDate.Date == md.OrderDate.Value.Date);
                                         if (gmd != null)
                                         {
-                                            string flag = "";
+                                            string rankImg = "";
                                             if (gmd.Int10 == 1)
-                                                flag = "<img src='../image/up.jpg' width='40px' height='30px'  gpm='" + mmd.productImgUrl2 + "' spm='" + md.ShopId + "' />";
+                                                rankImg = "<img src='../image/up.jpg' width='40px' height='30px'  gpm='" + mmd.productImgUrl2 + "' spm='" + md.ShopId + "' />";
                                             if (gmd.Int10 == 2)
-                                                flag = "<img src='../image/ph.jpg' width='40px' height='30px'  gpm='" + mmd.productImgUrl2 + "' spm='" + md.ShopId + "' />";
+                                                rankImg = "<img src='../image/ph.jpg' width='40px' height='30px'  gpm='" + mmd.productImgUrl2 + "' spm='" + md.ShopId + "' />";
                                             if (gmd.Int10 == 3)
-                                                flag = "<img src='../image/down.jpg' width='40px' height='30px' gpm='" + mmd.productImgUrl2 + "'  spm='" + md.ShopId + "' />";
+                                                rankImg = "<img src='../image/down.jpg' width='40px' height='30px' gpm='" + mmd.productImgUrl2 + "'  spm='" + md.ShopId + "' />";
 
                                             if (gmd.Int3 < 100)
                                                 mmd.OldTypeDesc = "<font color='red' gpm=" + mmd.productImgUrl2 + " spm=" + md.ShopId + ">排名：" + gmd.Int3;
@@ -472,7 +472,7 @@ namespace ERPOMS
                                             if (gmd.Int2 != null)
                                                 mmd.OldTypeDesc += "/" + gmd.Int2;
 
-                                            mmd.OldTypeDesc += "</font>" + flag;
+                                            mmd.OldTypeDesc += "</font>" + rankImg;
                                         }
                                         else
                                         {
@@ -488,31 +488,31 @@ namespace ERPOMS
                             {
                                 if (md.AddressType == "Commercial" || md.AddressType == "Office")
                                 {
-                                    if (IsPageFull)
+                                    if (westInStock)
                                     {
                                         md.UPSFee = md.UpsFeeR < md.Fee6 && md.UpsFeeR < md.Fee7 ? md.UpsFeeR : 0;
                                     }
-                                    if (IsPageEmpty && (IsPageFull == false || (IsPageFull && md.UPSFee > 0)))
+                                    if (eastInStock && (westInStock == false || (westInStock && md.UPSFee > 0)))
                                     {
                                         md.UPSFee = (md.UpsFeeR < (md.Fee11 + 30 * bzadfee) && md.UpsFeeR < (md.Fee12 + 30 * bzadfee)) ? md.UpsFeeR : 0;
                                     }
-                                    else if (IsPageEmpty)
+                                    else if (eastInStock)
                                     {
                                         md.UPSFee = 0;
                                     }
                                 }
                                 else
                                 {
-                                    if (IsPageFull)
+                                    if (westInStock)
                                     {
 
                                         md.UPSFee = (md.UpsFeeR < md.Fee6 && md.UpsFeeR < md.Fee8) ? md.UpsFeeR : 0;
                                     }
-                                    if (IsPageEmpty && (IsPageFull == false || (IsPageFull && md.UPSFee > 0)))
+                                    if (eastInStock && (westInStock == false || (westInStock && md.UPSFee > 0)))
                                     {
                                         md.UPSFee = (md.UpsFeeR < (md.Fee11 + 30 * bzadfee) && md.UpsFeeR < (md.Fee13 + 30 * bzadfee)) ? md.UpsFeeR : 0;
                                     }
-                                    else if (IsPageEmpty)
+                                    else if (eastInStock)
                                     {
                                         md.UPSFee = 0;
                                     }

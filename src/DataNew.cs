@@ -166,9 +166,9 @@ select @bk
             db.AddInParameter(proc, "@InDate", DbType.DateTime, InDate);
 
             DataTable dt = db.ExecuteDataTable(proc);
-            List<DT_Order> list1 = DataTableExtension.ToList<DT_Order>(dt);
+            List<DT_Order> list = DataTableExtension.ToList<DT_Order>(dt);
 
-            return list1;
+            return list;
         }
 
         /// <summary>
@@ -737,9 +737,9 @@ where a.State=1 and a.OrderId  in (" + OrderIds + ")";
             Database db = DatabaseFactory.CreateDatabase();
             DbCommand proc = db.GetStoredProcCommand("GetAllGoodsLastWeekADSpend");
             DataTable dt = db.ExecuteDataTable(proc);
-            List<GoodAD_LastWeek_Spend> list1 = DataTableExtension.ToList<GoodAD_LastWeek_Spend>(dt);
+            List<GoodAD_LastWeek_Spend> list = DataTableExtension.ToList<GoodAD_LastWeek_Spend>(dt);
 
-            return list1;
+            return list;
         }
         #endregion
 
@@ -763,11 +763,11 @@ where a.State=1 and a.OrderId  in (" + OrderIds + ")";
                             where CONVERT(date, addate) = CONVERT(date, DATEADD(day, -2, GETDATE()))
                             group by t1.goodsid,shopid ";
             Database db = DatabaseFactory.CreateDatabase();
-            DbCommand proc = db.GetSqlStringCommand(sql);
-            DataTable dt = db.ExecuteDataTable(proc);
-            List<GoodAD_LastWeek_Spend> list1 = DataTableExtension.ToList<GoodAD_LastWeek_Spend>(dt);
+            DbCommand dc = db.GetSqlStringCommand(sql);
+            DataTable dt = db.ExecuteDataTable(dc);
+            List<GoodAD_LastWeek_Spend> list = DataTableExtension.ToList<GoodAD_LastWeek_Spend>(dt);
 
-            return list1;
+            return list;
         }
         #endregion
 
@@ -2434,17 +2434,17 @@ if(select count(1) from DT_OrderInfo where  OrderId in (" + OrderIds + ") and Ma
         /// <returns></returns>
         public static List<TradeManageNew.HW_Goods_New> GetListHW_GoodsInfoNewForTM(int userid, int CompanyId, string SKU, int IsDH, int IsBH, RefParameterCollection where, int PageIndex, int PageSize, string Sort, out int RowCount)
         {
-            string strsql = @"
+            string goodsIdSql = @"
 select distinct a.GoodsId from HW_GoodsDetail a with(nolock)
 inner join HW_GoodsInfo b  with(nolock) on a.GoodsId=b.GoodsId
 where b.CompanyId=@CompanyId and  (@SKU='' or a.SKU1 like '%'+@SKU+'%' or a.SKU2 like '%'+@SKU+'%' or a.SKU3 like '%'+@SKU+'%' or a.SKU4 like '%'+@SKU+'%' or a.SKU5 like '%'+@SKU+'%' or a.SKU6 like '%'+@SKU+'%' or a.TypeCode like '%'+@SKU+'%' or a.TypeDesc like '%'+@SKU+'%' or b.GoodsName like '%'+@SKU+'%' or b.GoodsCode like '%'+@SKU+'%') and (@IsDH=0 or a.NoGoods=1)  and (@IsSafe=0 or a.SafeNum>0)
 ";
             // When SKU holds a space, the two-part query replaces the single-term one, and a
             // product must match both of the first two parts.
-            string[] ss = SKU.Split(' ');
-            if (ss.Length > 1)
+            string[] skuParts = SKU.Split(' ');
+            if (skuParts.Length > 1)
             {
-                strsql = @"
+                goodsIdSql = @"
                select distinct a.GoodsId from HW_GoodsDetail a  with(nolock)
 inner join HW_GoodsInfo b  with(nolock) on a.GoodsId=b.GoodsId
 WHERE (a.TypeCode LIKE '%'+@SkuPart1+'%' OR a.TypeDesc LIKE '%'+@SkuPart1+'%' OR b.GoodsCode LIKE '%'+@SkuPart1+'%' OR b.GoodsOldCode LIKE '%'+@SkuPart1+'%' OR b.GoodsName LIKE '%'+@SkuPart1+'%')
@@ -2467,7 +2467,7 @@ and b.CompanyId=@CompanyId and (@IsDH=0 or a.NoGoods=1)  and (@IsSafe=0 or a.Saf
                 // LeftNum = GoodsNum + GoodsInNum2 - GoodsPlanNum, summed per product. For
                 // example, 10+4-6 gives 8.
                 _Query.Tables = @"(select * from HW_GoodsInfo a  with(nolock)
- where GoodsId in (" + strsql + @"))a  left join (
+ where GoodsId in (" + goodsIdSql + @"))a  left join (
  select GoodsId,GoodsNum=isnull(SUM(GoodsNum),0),GoodsHJNum=isnull(SUM(GoodsHJNum),0),GoodsHJNum2=isnull(SUM(GoodsHJNum2),0),GoodsHJNum3=isnull(SUM(GoodsHJNum3),0),GoodsHJNum4=isnull(SUM(GoodsHJNum4),0),GoodsInNum=isnull(SUM(GoodsInNum),0),GoodsInNum2=isnull(SUM(GoodsInNum2),0),LeftNum=isnull(SUM(GoodsNum),0)+isnull(SUM(GoodsInNum2),0)-isnull(SUM(GoodsPlanNum),0) from HW_GoodsDetail  with(nolock) group by GoodsId)b on a.GoodsId=b.GoodsId";
             }
             else
@@ -2499,8 +2499,8 @@ and b.CompanyId=@CompanyId and (@IsDH=0 or a.NoGoods=1)  and (@IsSafe=0 or a.Saf
             database.AddInParameter(dc, "@IsDH", System.Data.DbType.Int32, IsDH);
             database.AddInParameter(dc, "@IsSafe", System.Data.DbType.Int32, IsBH);
             database.AddInParameter(dc, "@userid", System.Data.DbType.Int32, userid);
-            database.AddInParameter(dc, "@SkuPart1", System.Data.DbType.String, ss.Length > 1 ? ss[0] : "");
-            database.AddInParameter(dc, "@SkuPart2", System.Data.DbType.String, ss.Length > 1 ? ss[1] : "");
+            database.AddInParameter(dc, "@SkuPart1", System.Data.DbType.String, skuParts.Length > 1 ? skuParts[0] : "");
+            database.AddInParameter(dc, "@SkuPart2", System.Data.DbType.String, skuParts.Length > 1 ? skuParts[1] : "");
             DataTable dt = database.ExecuteDataTable(dc);
             // RowCount is read only after execution, when the output parameter holds the total.
             RowCount = Convert.ToInt32(dc.Parameters["@RowCount"].Value);

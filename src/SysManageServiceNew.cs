@@ -235,13 +235,13 @@ namespace ERPOMS
                     }
                 }
             }
-            List<JC_Menu> modles_not_null;
+            List<JC_Menu> modules_in_use;
             if (allMenu_order != null)
-                modles_not_null = allMenu_order.FindAll(n => n.use_state == 2);
+                modules_in_use = allMenu_order.FindAll(n => n.use_state == 2);
             else
-                modles_not_null = allMenu_order;
+                modules_in_use = allMenu_order;
 
-            return modles_not_null;
+            return modules_in_use;
             #endregion
 
 
