@@ -492,7 +492,7 @@ namespace ERPOMS
                                     {
                                         md.UPSFee = md.UpsFeeR < md.Fee6 && md.UpsFeeR < md.Fee7 ? md.UpsFeeR : 0;
                                     }
-                                    if (eastInStock && (westInStock == false || (westInStock && md.UPSFee > 0)))
+                                    if (eastInStock && (!westInStock || (westInStock && md.UPSFee > 0)))
                                     {
                                         md.UPSFee = (md.UpsFeeR < (md.Fee11 + 30 * bzadfee) && md.UpsFeeR < (md.Fee12 + 30 * bzadfee)) ? md.UpsFeeR : 0;
                                     }
@@ -508,7 +508,7 @@ namespace ERPOMS
 
                                         md.UPSFee = (md.UpsFeeR < md.Fee6 && md.UpsFeeR < md.Fee8) ? md.UpsFeeR : 0;
                                     }
-                                    if (eastInStock && (westInStock == false || (westInStock && md.UPSFee > 0)))
+                                    if (eastInStock && (!westInStock || (westInStock && md.UPSFee > 0)))
                                     {
                                         md.UPSFee = (md.UpsFeeR < (md.Fee11 + 30 * bzadfee) && md.UpsFeeR < (md.Fee13 + 30 * bzadfee)) ? md.UpsFeeR : 0;
                                     }
@@ -577,7 +577,7 @@ namespace ERPOMS
                         }
                     }
 
-                    decimal usmfee = Convert.ToDecimal(6.5);
+                    decimal usmfee = 6.5m;
                     List<JC_Money> allmoneylist = DataNew.GetMoneyList2();
 
                     foreach (DT_OrderListNew md in model.DataSource)
@@ -628,7 +628,7 @@ namespace ERPOMS
                         fee4 += feesmd.sjhwsf.Value;
 
                         if (usmfee == 0)
-                            usmfee = Convert.ToDecimal(6.5);
+                            usmfee = 6.5m;
                         fee4 = fee4 / usmfee;
 
                         //³è·â
@@ -776,7 +776,7 @@ namespace ERPOMS
             List<DT_OrderMateGoods> list = DataNew.GetOrderGoodsListNew(OrderId);
             if (list != null)
             {
-                decimal usmfee = Convert.ToDecimal(6.5);
+                decimal usmfee = 6.5m;
                 List<JC_Money> moneylist = DataNew.GetMoneyList2();
                 List<DT_OrderMateGoods> postionlist = DataNew.GetOrderGoodsPostionCode(OrderId);
                 decimal goodscb = 0;
@@ -797,7 +797,7 @@ namespace ERPOMS
                             md.Price = 0;
                             if (pmd.Price > 0 && md.GoodsPrice > 0)
                             {
-                                md.RMBMoney = pmd.Price.Value * pmd.GoodsPrice.Value * md.GoodsNum.Value * Convert.ToDecimal(0.01) / usmfee;
+                                md.RMBMoney = pmd.Price.Value * pmd.GoodsPrice.Value * md.GoodsNum.Value * 0.01m / usmfee;
                             }
                             if (pmd.Price != null && md.GoodsNum != null)
                             {
@@ -841,7 +841,7 @@ namespace ERPOMS
                     }
                     if (md.GoodsPrice != null)
                     {
-                        jpfee += md.Price.Value * md.GoodsPrice.Value * Convert.ToDecimal(0.01);
+                        jpfee += md.Price.Value * md.GoodsPrice.Value * 0.01m;
                     }
                     goodscb += md.Price.Value;
                     goodscb2 += md.HWCFee.Value;
@@ -1353,7 +1353,7 @@ namespace ERPOMS
             feemd.Width = Math.Ceiling(glist[0].Width2.Value).ToString();
             feemd.Height = Math.Ceiling(glist[0].Height2.Value).ToString();
             feemd.Lenght = Math.Ceiling(glist[0].Length2.Value).ToString();
-            feemd.Weight = weight * Convert.ToDecimal(0.0625);
+            feemd.Weight = weight * 0.0625m;
             feemd.TotalNum = totalnum.ToString();
             string result = rate.GetFeeNew(feemd);
             if (!result.Contains("ErrorMessage:"))
@@ -1457,9 +1457,9 @@ namespace ERPOMS
                     order.Shiper = shipmd;
                     Random rd = new Random();
                     if (IsSpare == 1)
-                        order.CustomerTransactionId = (ordermd.PlatOrderCode) + (rd.Next(100, 999));
+                        order.CustomerTransactionId = ordermd.PlatOrderCode + rd.Next(100, 999);
                     else
-                        order.CustomerTransactionId = (ordermd.PlatOrderCode);
+                        order.CustomerTransactionId = ordermd.PlatOrderCode;
                     order.PostId = PostId;
                     string tmpphone = ordermd.RevMoblie;
                     if (ordermd.RevPhone != null && ordermd.RevPhone != "")
@@ -1501,7 +1501,7 @@ namespace ERPOMS
                     if (SKU != "")
                     {
                         goodsname += SKU + " ";
-                        weight2 = weight.Value * Convert.ToDecimal(0.0625);
+                        weight2 = weight.Value * 0.0625m;
                         chang = cd.Value;
                         kuan = kd.Value;
                         gao = gd.Value;
@@ -1518,31 +1518,31 @@ namespace ERPOMS
                             cpnum += gmd.GoodsNum.Value;
                             if (gmd.Weight2 != null)
                             {
-                                weight2 += gmd.GoodsNum.Value * gmd.Weight2.Value * Convert.ToDecimal(0.0625);
+                                weight2 += gmd.GoodsNum.Value * gmd.Weight2.Value * 0.0625m;
                             }
                             else if (gmd.Weight != null)
                             {
-                                weight2 += gmd.GoodsNum.Value * gmd.Weight.Value * Convert.ToDecimal(0.0022046);
+                                weight2 += gmd.GoodsNum.Value * gmd.Weight.Value * 0.0022046m;
                             }
 
                             if (gmd.Long2 != null)
                                 chang += gmd.Long2.Value;
                             else if (gmd.Long != null)
-                                chang += gmd.Long.Value * Convert.ToDecimal(0.3937008);
+                                chang += gmd.Long.Value * 0.3937008m;
                             if (gmd.Width2 != null)
                                 kuan += gmd.Width2.Value;
                             else if (gmd.Width != null)
-                                kuan += gmd.Width.Value * Convert.ToDecimal(0.3937008);
+                                kuan += gmd.Width.Value * 0.3937008m;
                             if (gmd.Height2 != null)
                                 gao += gmd.Height2.Value;
                             else if (gmd.Height != null)
-                                gao += gmd.Height.Value * Convert.ToDecimal(0.3937008);
+                                gao += gmd.Height.Value * 0.3937008m;
                         }
                     }
 
                     NetLibrary.Express.FedexGoods goodsmd = new NetLibrary.Express.FedexGoods()
                     {
-                        Amount = Convert.ToDecimal(10.000),
+                        Amount = 10m,
                         SKU = goodsname,
                         Description = goodsname,
                         NumberOfPieces = cpnum.ToString(),
@@ -1579,8 +1579,8 @@ namespace ERPOMS
                             string[] newarr = trackcodestr.Split(',');
                             if (newarr.Length > 1)
                             {
-                                newmd.TrackCode = newarr[0].ToString();
-                                newmd.TrackCode2 = newarr[1].ToString();
+                                newmd.TrackCode = newarr[0];
+                                newmd.TrackCode2 = newarr[1];
                             }
                         }
                         else
@@ -1637,9 +1637,9 @@ namespace ERPOMS
                     order.Shiper = shipmd;
                     Random rd = new Random();
                     if (IsSpare == 1)
-                        order.CustomerTransactionId = (ordermd.PlatOrderCode) + (rd.Next(100, 999));
+                        order.CustomerTransactionId = ordermd.PlatOrderCode + rd.Next(100, 999);
                     else
-                        order.CustomerTransactionId = (ordermd.PlatOrderCode);
+                        order.CustomerTransactionId = ordermd.PlatOrderCode;
                     order.PostId = PostId;
                     string tmpphone = ordermd.RevMoblie;
                     if (ordermd.RevPhone != null && ordermd.RevPhone != "")
@@ -1675,7 +1675,7 @@ namespace ERPOMS
                     if (SKU != "")
                     {
                         goodsname += SKU + " ";
-                        weight2 = weight.Value * Convert.ToDecimal(0.0625);
+                        weight2 = weight.Value * 0.0625m;
                         chang = cd.Value;
                         kuan = kd.Value;
                         gao = gd.Value;
@@ -1692,30 +1692,30 @@ namespace ERPOMS
                             cpnum += gmd.GoodsNum.Value;
                             if (gmd.Weight2 != null)
                             {
-                                weight2 += gmd.GoodsNum.Value * gmd.Weight2.Value * Convert.ToDecimal(0.0625);
+                                weight2 += gmd.GoodsNum.Value * gmd.Weight2.Value * 0.0625m;
                             }
                             else if (gmd.Weight != null)
                             {
-                                weight2 += gmd.GoodsNum.Value * gmd.Weight.Value * Convert.ToDecimal(0.0022046);
+                                weight2 += gmd.GoodsNum.Value * gmd.Weight.Value * 0.0022046m;
                             }
 
                             if (gmd.Long2 != null)
                                 chang += gmd.Long2.Value;
                             else if (gmd.Long != null)
-                                chang += gmd.Long.Value * Convert.ToDecimal(0.3937008);
+                                chang += gmd.Long.Value * 0.3937008m;
                             if (gmd.Width2 != null)
                                 kuan += gmd.Width2.Value;
                             else if (gmd.Width != null)
-                                kuan += gmd.Width.Value * Convert.ToDecimal(0.3937008);
+                                kuan += gmd.Width.Value * 0.3937008m;
                             if (gmd.Height2 != null)
                                 gao += gmd.Height2.Value;
                             else if (gmd.Height != null)
-                                gao += gmd.Height.Value * Convert.ToDecimal(0.3937008);
+                                gao += gmd.Height.Value * 0.3937008m;
                         }
                     }
                     TradeManageNew.UpsGoods goodsmd = new TradeManageNew.UpsGoods()
                     {
-                        Amount = Convert.ToDecimal(10.000),
+                        Amount = 10m,
                         SKU = goodsname,
                         Description = goodsname,
                         NumberOfPieces = cpnum.ToString(),
@@ -1764,8 +1764,8 @@ namespace ERPOMS
                             string[] newarr = trackcodestr.Split(',');
                             if (newarr.Length > 1)
                             {
-                                newmd.TrackCode = newarr[0].ToString();
-                                newmd.TrackCode2 = newarr[1].ToString();
+                                newmd.TrackCode = newarr[0];
+                                newmd.TrackCode2 = newarr[1];
                             }
                         }
                         else
@@ -1862,8 +1862,8 @@ namespace ERPOMS
             model.IsSpare = IsSpare;
             model.JoinOrderCode = JoinOrderCode;
             model.SKU = sku;
-            model.Weight = string.IsNullOrEmpty(cfzl) ? "" : (Convert.ToDecimal(cfzl) * Convert.ToDecimal(0.0625)).ToString("0.00");
-            model.Weight2 = string.IsNullOrEmpty(cfzl) ? "" : (Convert.ToDecimal(cfzl) * Convert.ToDecimal(0.0625)).ToString("0.00");
+            model.Weight = string.IsNullOrEmpty(cfzl) ? "" : (Convert.ToDecimal(cfzl) * 0.0625m).ToString("0.00");
+            model.Weight2 = string.IsNullOrEmpty(cfzl) ? "" : (Convert.ToDecimal(cfzl) * 0.0625m).ToString("0.00");
             model.Long = cfc;
             model.Width = cfk;
             model.Height = cfg;
@@ -2157,7 +2157,7 @@ namespace ERPOMS
                 api.BackLeaveWord(md.OrderCode, buyerid, md.BackContent, "order_msg", ref errmsg);
                 if (errmsg != "")
                     throw new Exception(errmsg);
-                TradeManage.Pages.SaveLog(UserId, "回复留言", md.OrderCode.ToString() + "留言", 0);
+                TradeManage.Pages.SaveLog(UserId, "回复留言", md.OrderCode + "留言", 0);
             }
         }
 
