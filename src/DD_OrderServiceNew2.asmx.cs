@@ -391,7 +391,6 @@ namespace ERPOMS
             }
             if (shoplist != null && shoplist.Count > 0)
                 shoplist = shoplist.Distinct().ToList();
-            List<DT_OrderBackMoneyApply> backlist = null;
             List<DT_Fees> feelist = null;
             if (IsDetail == 1 && model.DataSource != null)
             {
@@ -639,8 +638,6 @@ namespace ERPOMS
                         if (feesmd.hwsf != null)
                             pagefee = pagefee + feesmd.hwsf.Value;
 
-                        md.Fee8 = 0;
-
                         md.Fee8 = feesmd.ck;
 
                         decimal Fee5 = 0;
@@ -737,8 +734,7 @@ namespace ERPOMS
             {
                 if (feelist[0].PlatId == 2)
                 {
-                    decimal adfee = DataNew.GetOrderAdFeeByOrderID(orderid);
-                    feelist[0].Ad_Fee = adfee;
+                    feelist[0].Ad_Fee = DataNew.GetOrderAdFeeByOrderID(orderid);
                 }
                 return feelist[0];
             }
@@ -890,16 +886,14 @@ namespace ERPOMS
         public List<DT_SpareFee> GetOrderFedexSKU3(int OrderId)
         {
             PagesNew.Login(Session);
-            List<DT_SpareFee> list = DataNew.GetListSpareFee(OrderId);
-            return list;
+            return DataNew.GetListSpareFee(OrderId);
         }
 
         [WebMethod(EnableSession = true)]
         public DT_PostVote GetModel_PostVote(int OrderId)
         {
             PagesNew.Login(Session);
-            DT_PostVote model = DataNew.GetModel_PostVote(OrderId);
-            return model;
+            return DataNew.GetModel_PostVote(OrderId);
         }
 
         [WebMethod(EnableSession = true)]
@@ -963,8 +957,7 @@ namespace ERPOMS
                 GoodsCode = SKU.Trim().Split(' ')[0].Trim();
                 TypeCode = SKU.Trim().Split(' ')[1].Trim();
             }
-            List<HW_GoodsSKUModel> list = DataNew.GetGoodsModelFromGoodsCode(TJ, CompanyId, GoodsCode, TypeCode);
-            return list;
+            return DataNew.GetGoodsModelFromGoodsCode(TJ, CompanyId, GoodsCode, TypeCode);
         }
 
         [WebMethod(EnableSession = true)]
@@ -1387,13 +1380,11 @@ namespace ERPOMS
         {
             PagesNew.Login(Session);
             CompanyId = Convert.ToInt32(Session["CompanyId"]);
-            TradeModel.JC_PostAddress addrmd = new TradeModel.JC_PostAddress();
             TradeData.BaseService catserv = new TradeData.BaseService();
-            addrmd = catserv.GetAddressModel2(PostId);
+            TradeModel.JC_PostAddress addrmd = catserv.GetAddressModel2(PostId);
 
             string errorstr = "";
             string trackcodestr = "";
-            TradeData.BaseService bservice = new TradeData.BaseService();
             TradeModel.JC_ExpressPost smd = DataNew.GetExpressModel(CompanyId, PostId);
             List<TradeManageNew.DT_OrderExpressModel> orderlist = DataNew.GetOrderModelList(OrderIds.Trim(','));
             List<TradeManageNew.DT_OrderGoodsNew> goodslist = DataNew.GetOrderGoodsList2(OrderIds.Trim(','));
@@ -1843,7 +1834,6 @@ namespace ERPOMS
                 if (dser.IsOrderTrackCode(OrderId, trackcode.Trim()) > 0)
                     return "该跟踪码已经存在";
             }
-            int CompanyId = Convert.ToInt32(Session["CompanyId"]);
             string Name = Convert.ToString(Session["Name"]);
             DT_TrackCodeApplyNew model = new DT_TrackCodeApplyNew();
 
@@ -1859,7 +1849,6 @@ namespace ERPOMS
                 model.OrderCode = JoinOrderCode;
             else
                 model.OrderCode = OrderCode;
-            model.IsSpare = IsSpare;
             model.JoinOrderCode = JoinOrderCode;
             model.SKU = sku;
             model.Weight = string.IsNullOrEmpty(cfzl) ? "" : (Convert.ToDecimal(cfzl) * 0.0625m).ToString("0.00");
@@ -1900,14 +1889,12 @@ namespace ERPOMS
         public int Save_ErrorJH(int OrderId, int JHError, string JHRemark)
         {
             PagesNew.Login(Session);
-            TradeData.DD_OrderData sv = new TradeData.DD_OrderData();
             string UserName = Convert.ToString(Session["Name"]);
             if (JHError == 0)
                 JHRemark = JHRemark + " 取消人：" + UserName + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             else
                 JHRemark = JHRemark + " 设置人：" + UserName + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            int result = DataNew.Save_ErrorJH(JHError, JHRemark, OrderId);
-            return result;
+            return DataNew.Save_ErrorJH(JHError, JHRemark, OrderId);
         }
 
         #endregion
@@ -1945,11 +1932,9 @@ namespace ERPOMS
         {
             PagesNew.Login(Session);
             int UserId = Convert.ToInt32(Session["UserId"]);
-            int DeptId = Convert.ToInt32(Session["DeptId"]);
             string Name = Convert.ToString(Session["Name"]);
 
             TradeData.DD_OrderData dser = new TradeData.DD_OrderData();
-            TradeData.BaseService bser = new TradeData.BaseService();
             model.Indate = DateTime.Now;
             model.InUserId = UserId;
             model.InName = Name;
@@ -1969,7 +1954,7 @@ namespace ERPOMS
                 model.ImageIds = tmpimgstr.Trim(',');
             dser.SaveBackMoneyForOrder(model.OrderId.Value, BackState);
           
-            int Index = DataNew.SaveBackMoneyApply2(BackState, model);
+            DataNew.SaveBackMoneyApply2(BackState, model);
             TradeData.BaseService.SendOpenMess(1, Name + "有个订单退货赔款申请需要你审批", "");
            
             return 0;

@@ -215,7 +215,7 @@ select @bk
 
             }
 
-                else if (GoodsName != "")
+            else if (GoodsName != "")
             {
                 //纯SKU查询
                 if (GoodsName.Contains(" "))
@@ -498,8 +498,6 @@ a.OrderState,c.ShopName,c.Country,StateName=case when a.State=1 and PostState=0 
 
         public static List<JC_Express> GetExpressList()
         {
-            List<JC_Express> list = null;
-
             string strSql = @"
 select * from JC_Express 
 ";
@@ -540,8 +538,6 @@ where a.OrderId in (" + OrderIds + ")";
         /// <returns></returns>
         public static List<DT_OrderError> GetErrorList(string OrderIds)
         {
-            List<DT_OrderError> list = null;
-
             OrderIds = SafeIdList(OrderIds);
             string strSql = @"
 select ErrorInfo=isnull(ErrorInfo,'')+isnull(PostError,''),OrderId from DT_OrderXXInfo where OrderId in (" + OrderIds + ") and  (ErrorInfo is not null or PostError is not null)";
@@ -635,8 +631,6 @@ where  a.OrderId in (" + OrderIds + ")) z left join  JC_UserInfo u on z.muserid=
         /// <returns></returns>
         public static List<DT_TrackCodeApply> GetTrackCodeApplyList(string OrderIds)
         {
-            List<DT_TrackCodeApply> list = null;
-
             OrderIds = SafeIdList(OrderIds);
             // Only State=1 applications are returned. The scan row is matched on the same track
             // code within the same order list, so orders with no scan get a null Weight and
@@ -930,8 +924,7 @@ and (@PlatType=0 or PlatType=@PlatType) order by PlatType
             // AllShop "1", user types M or S, and users 48 and 51 see every shop of company 1.
             // Everyone else sees only the shops assigned in JC_ShopUser. PlatType 0 means all
             // platforms.
-            if ((AllShop == "1" || UserType == "M" || UserType == "S" || UserId == 48)
-                || UserId == 51)
+            if (AllShop == "1" || UserType == "M" || UserType == "S" || UserId == 48 || UserId == 51)
                 sql = @"
 select ShopId,ShopName,PlatType,DeptId,InDate,CompanyId,LevelGrade from JC_Shop where CompanyId=1 and (@PlatType=0 or PlatType=@PlatType) order by PlatType
 ";
@@ -982,8 +975,7 @@ select * from LY_Templete where CompanyId=@CompanyId
             DbCommand dc = database.GetSqlStringCommand(sql);
             database.AddInParameter(dc, "@OrderId", System.Data.DbType.Int32, OrderId);
 
-            int result = Convert.ToInt32(database.ExecuteScalar(dc));
-            return result;
+            return Convert.ToInt32(database.ExecuteScalar(dc));
         }
 
         /// <summary>
@@ -1144,10 +1136,7 @@ b.TotalWeight,b.TotalSoild,b.MoneyType,b.CustomID,b.SKU,b.RevName,b.RevCountry,b
         /// <returns></returns>
         public static List<DT_OrderSpare> GetOrderSpareList(int OrderId)
         {
-            string strSql = "";
-            List<DT_OrderSpare> list = null;
-
-            strSql = @"select * from DT_OrderSpare where  OrderId=@OrderId";
+            string strSql = @"select * from DT_OrderSpare where  OrderId=@OrderId";
             Database database = DatabaseFactory.CreateDatabase();
             DbCommand dc = database.GetSqlStringCommand(strSql);
 
@@ -1509,8 +1498,7 @@ select @id";
             database.AddInParameter(dc, "@orderid", System.Data.DbType.String, Model.orderid);
             database.AddInParameter(dc, "@userid", System.Data.DbType.Int32, Model.userid);
 
-            int value = Convert.ToInt32(database.ExecuteScalar(dc));
-            return value;
+            return Convert.ToInt32(database.ExecuteScalar(dc));
         }
         #endregion
 
@@ -1586,8 +1574,7 @@ end
             database.AddInParameter(dc, "@TypeCode", System.Data.DbType.String, TypeCode);
 
             // A missing row gives an empty string, not null.
-            string s = Convert.ToString(database.ExecuteScalar(dc));
-            return s;
+            return Convert.ToString(database.ExecuteScalar(dc));
 
         }
 
@@ -1704,8 +1691,7 @@ select @Id";
             database.AddInParameter(dc, "@Url", System.Data.DbType.String, Model.Url);
             database.AddInParameter(dc, "@MenuName", System.Data.DbType.String, Model.MenuName);
             database.AddInParameter(dc, "@InUserId", System.Data.DbType.String, Model.InUserId);
-            int value = Convert.ToInt32(database.ExecuteScalar(dc));
-            return value;
+            return Convert.ToInt32(database.ExecuteScalar(dc));
         }
 
 
@@ -1742,8 +1728,7 @@ select @Id";
             database.AddInParameter(dc, "@Fee3", System.Data.DbType.Decimal, Model.Fee3);
             database.AddInParameter(dc, "@InDate", System.Data.DbType.DateTime, Model.InDate);
             database.AddInParameter(dc, "@InUserId", System.Data.DbType.Int32, Model.InUserId);
-            int value = Convert.ToInt32(database.ExecuteScalar(dc));
-            return value;
+            return Convert.ToInt32(database.ExecuteScalar(dc));
         }
 
         /// <summary>
@@ -1993,8 +1978,7 @@ select 1";
             DbCommand dc = database.GetSqlStringCommand(strSql);
             database.AddInParameter(dc, "@OrderId", System.Data.DbType.Int32, OrderId);
             database.AddInParameter(dc, "@FeeLTL", System.Data.DbType.Decimal, FeeLTL);
-            int value = Convert.ToInt32(database.ExecuteScalar(dc));
-            return value;
+            return Convert.ToInt32(database.ExecuteScalar(dc));
         }
 
         /// <summary>
@@ -2017,8 +2001,7 @@ select @OrderId";
             database.AddInParameter(dc, "@JHError", System.Data.DbType.Int32, JHError);
             database.AddInParameter(dc, "@JHRemark", System.Data.DbType.String, JHRemark);
 
-            int value = Convert.ToInt32(database.ExecuteScalar(dc));
-            return value;
+            return Convert.ToInt32(database.ExecuteScalar(dc));
         }
         /// <summary>
         /// 更新订单赠送物流

@@ -7,8 +7,6 @@ namespace ERPOMS
     using System.Web.UI;
     using System.Web.UI.WebControls;
     using System.ComponentModel;
-    using System.Web.UI;
-    using System.Web.UI.WebControls;
     using System.Web.Services;
 
     /// <summary>
@@ -98,15 +96,14 @@ namespace ERPOMS
             return DataNew.UpdatePassWord(UserName, UserId, OldPassword, NewPassWord);
         }
 
-        [WebMethod(EnableSession = true)]
         /// <summary>
         /// 获取模块列表,平台OMS或ERP
         /// </summary>
         /// <returns></returns>
+        [WebMethod(EnableSession = true)]
         public List<JC_Menu> GetListMenuErp()
         {
             PagesNew.Login(Session);
-            String UserName = Convert.ToString(Session["UserId"]);
             Int32 UserId = Convert.ToInt32(Session["UserId"]);
             Int32 CompanyId = Convert.ToInt32(Session["CompanyId"]);
             List<JC_MenuList> UserModule = DataNew.GetListMenu_Oms(UserId, CompanyId);
@@ -265,8 +262,7 @@ namespace ERPOMS
         {
             PagesNew.Login(Session);
             Int32 UserId = Convert.ToInt32(Session["UserId"]);
-            List<JC_UserInfo> lm = DataNew.GetListUserInfoFromGroup2(UserId, iscp);
-            return lm;
+            return DataNew.GetListUserInfoFromGroup2(UserId, iscp);
         }
 
 
@@ -293,8 +289,7 @@ namespace ERPOMS
 
             PagesNew.Login(Session);
             Int32 CompanyId = Convert.ToInt32(Session["CompanyId"]);
-            List<JC_DepartMent> list = DataNew.GetDepartList(CompanyId, DeptType);
-            return list;
+            return DataNew.GetDepartList(CompanyId, DeptType);
         }
 
 
@@ -308,7 +303,7 @@ namespace ERPOMS
         {
             PagesNew.Login(Session);
             if( CompanyID==0)
-            CompanyID = Convert.ToInt32(Session["CompanyId"]);
+                CompanyID = Convert.ToInt32(Session["CompanyId"]);
             return DataNew.GetPlatBaseCode(CompanyID, KeyName);
 
         }
@@ -321,10 +316,7 @@ namespace ERPOMS
         public List<JC_ExpressType> GetExpressTypeList()
         {
             PagesNew.Login(Session);
-            Int32 CompanyID = Convert.ToInt32(Session["CompanyId"]);
-   
-            List<JC_ExpressType> list = DataNew.GetExpressTypeList();
-            return list;
+            return DataNew.GetExpressTypeList();
         }
 
 
@@ -337,8 +329,7 @@ namespace ERPOMS
         {
             PagesNew.Login(Session);
             int CompanyId = Convert.ToInt32(Session["CompanyId"]);
-            List<CK_StoreHouse> list = DataNew.GetUseStoreHouse(CompanyId);
-            return list;
+            return DataNew.GetUseStoreHouse(CompanyId);
         }
         #endregion
 
@@ -356,8 +347,7 @@ namespace ERPOMS
             Int32 UserId = Convert.ToInt32(Session["UserId"]);
             String UserType = Convert.ToString(Session["UserType"]);
             String AllShop = Convert.ToString(Session["AllShop"]);
-            List<JC_Shop> list = DataNew.GetShopListUser(UserId, PlatType, UserType, AllShop);
-            return list;
+            return DataNew.GetShopListUser(UserId, PlatType, UserType, AllShop);
         }
         #region 来源模板
         [WebMethod(EnableSession = true)]
@@ -393,8 +383,7 @@ namespace ERPOMS
         {
             PagesNew.Login(Session);
             Int32 CompanyId = Convert.ToInt32(Session["CompanyId"]);
-            List<JC_ExpressDetail> list = DataNew.GetExpressPostList(CompanyId,LogisticsId);
-            return list;
+            return DataNew.GetExpressPostList(CompanyId,LogisticsId);
         }
 
        
@@ -410,7 +399,6 @@ namespace ERPOMS
         public DT_OrderBackMoneyApply GetOrderBackMoneyModel2(int OrderId)
         {
             PagesNew.Login(Session);
-            TradeData.DD_OrderData bll = new TradeData.DD_OrderData();
             DT_OrderBackMoneyApply model = DataNew.GetOrderBackMoneyModel2(OrderId, Convert.ToInt32(Session["CompanyId"]));
             if (model != null && model.ImageIds != null && model.ImageIds != "")
             {
@@ -427,7 +415,7 @@ namespace ERPOMS
                         CompanyContent = model.CompanyAgree1 ;
                     if (model.CompanyRemark != null && model.CompanyRemark != "")
                         CompanyContent += model.CompanyRemark;
-                        model.CompanyContent = CompanyContent + "【" + model.CompanyName1 + " " + ((DateTime)model.CompanyDate1).ToString("yyyy-MM-dd HH:mm") + "】";
+                    model.CompanyContent = CompanyContent + "【" + model.CompanyName1 + " " + ((DateTime)model.CompanyDate1).ToString("yyyy-MM-dd HH:mm") + "】";
                 }
                 if (model.CompanyDate2 != null)
                 {
